@@ -1,0 +1,11 @@
+using UnityEngine;
+using MiniJSON;
+using AssemblyCSharp;
+
+public class BilingTest : MonoBehaviour 
+{
+	public void Validate()
+	{
+		SingletonMonoBehaviour<BillingManager>.Instance.VerifyProducts();
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+#pragma warning disable 414, 219
+
+public class DisgustingScriptStore : MonoBehaviour {
+
+}

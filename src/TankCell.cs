@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One tank selection tile showing a podium and highlighted sprite when it is the chosen tank.
+/// </summary>
+[Serializable]
+public class TankCell
+{
+    [SerializeField]
+    private int _tankType = 0;
+    [SerializeField]
+    private string _name = "Some tank";
+
+    [SerializeField]
+    private GameObject _lockImage;
+    [SerializeField]
+    private GameObject _podium;
+    [SerializeField]
+    private Image _targetImage;
+    [SerializeField]
+    private Sprite _onSprite;
+    [SerializeField]
+    private Sprite _offSprite;
+
+    public int GetTypeOfTank()
+    {
+        return _tankType;
+    }
+
+    public void Refresh(int actualTankType, bool isLocked)
+    {
+        _podium.SetActive(_tankType == actualTankType);
+        // The lock image is shown when isLocked is false, the reverse of the flag's name.
+        _lockImage.SetActive(!isLocked);
+        _targetImage.sprite = _tankType == actualTankType ? _onSprite : _offSprite;
+    }
+}

@@ -1,0 +1,147 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Keeps spawned tanks keyed by server ID and passes network data to each tank's TankMaster.
+/// </summary>
+public class TankManager : SingletonMonoBehaviour<TankManager>
+{
+    [SerializeField]
+    private byte _typeOfPlayerTank;
+
+    private byte _playerID;
+
+    private GameObject _gettedGO;
+    [SerializeField]
+    private GameObject[] _tankPrefs;
+    private Dictionary<byte, GameObject> _tanksDict = new Dictionary<byte, GameObject>();
+    private Dictionary<byte, TankMain> _scriptsDict = new Dictionary<byte, TankMain>();
+    private Dictionary<byte, TankMaster> _tankMastersDict = new Dictionary<byte, TankMaster>();
+
+    private List<AimLookAt> _aimLookAts = new List<AimLookAt>();
+
+    /// <summary>
+    /// Returns one shared list that is cleared and refilled on every call, so earlier results
+    /// change too.
+    /// </summary>
+    public List<AimLookAt> GetTanks()
+    {
+        _aimLookAts.Clear();
+        foreach (var scriptDict in _scriptsDict)
+        {
+            _aimLookAts.Add(scriptDict.Value.GetAim());
+        }
+        return _aimLookAts;
+    }
+
+    public void SetPlayerTank(byte newTankType)
+    {
+        _typeOfPlayerTank = newTankType;
+    }
+
+    public byte GetPlayerTank()
+    {
+        return _typeOfPlayerTank;
+    }
+    
+    public void SetPlayerID(byte playerID)
+    {
+        _playerID = playerID;
+    }
+
+    /// <summary>
+    /// Метод создает танк.
+    /// </summary>
+    /// <param name="tankID">Айди танка на сервере</param>
+    /// <param name="tankType">Тип танка</param>
+    /// <param name="onlineType">Тип танка в мультиплеере</param>
+    /// <param name="handlingLevel">Уровень управляемости</param>
+    /// <param name="armorLevel">Уровень брони</param>
+    public void CreateTank(byte tankID, byte tankType, OnlineType onlineType, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForce)
+    {
+        // Removing first lets a repeated ID be recreated instead of making Add throw on a
+        // duplicate key.
+        _tanksDict.Remove(tankID);
+        _scriptsDict.Remove(tankID);
+        _tankMastersDict.Remove(tankID);
+
+        bool need = false;
+        byte key = 0;
+        // IDs with the same last digit share one tank object; a newcomer takes over the existing
+        // tank, which keeps both IDs as keys.
+        foreach (var tank in _tanksDict)
+        {
+            if (tankID % 10 == tank.Key % 10)
+            {
+                need = true;
+                key = tank.Key;
+                break;
+            }
+        }
+        if (!need)
+        {
+            _tanksDict.Add(tankID, Instantiate(_tankPrefs[tankType]));
+            _scriptsDict.Add(tankID, _tanksDict[tankID].GetComponent<TankMain>());
+            _tankMastersDict.Add(tankID, new TankMaster());
+            _scriptsDict[tankID].StartSettings(tankID, tankType, onlineType, speedLevel, handlingLevel, armorLevel, accelerationLevel, rotStopForce,
+                StatsManager.Instance.GetValueSum(tankType, StatType.Damage));
+            _scriptsDict[tankID].ReturnToCheckPoint(false);
+            Debug.Log("Tank with id = " + tankID + " was created");
+        }
+        else
+        {
+            // The old key stays mapped to the same objects, so both IDs reach the same tank.
+            _tanksDict.Add(tankID, _tanksDict[key]);
+            _scriptsDict.Add(tankID, _scriptsDict[key]);
+            _tankMastersDict.Add(tankID, _tankMastersDict[key]);
+            _scriptsDict[tankID].SetServerID(tankID);
+            Debug.Log("Tank with id = " + key + " was changed. New id = " + tankID);
+        }
+    }
+
+    public void GetBytes(byte[] cmdData)
+    {
+        // Byte 1 holds the tank ID; 0 means no tank and is ignored.
+        byte num = cmdData[1];
+        if (num == 0)
+        {
+            return;
+        }
+
+        if (!_tanksDict.TryGetValue(num, out _gettedGO))
+        {
+            // An unknown ID in the same tens group as the player becomes a bot with a random type
+            // 0-2 and random stats between each type's min and max. Range excludes the max for
+            // ints, and the fifth argument reuses the Control range.
+            if (num / 10 == _playerID / 10)
+            {
+                byte randI = (byte)Random.Range(0, 3);
+
+                StatsManager statsManager = StatsManager.Instance;
+                CreateTank(num, 
+                    randI, 
+                    OnlineType.Bot, 
+                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Speed), statsManager.GetMaxValue(randI, StatType.Speed)), 
+                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Control), statsManager.GetMaxValue(randI, StatType.Control)),
+                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Health), statsManager.GetMaxValue(randI, StatType.Health)),
+                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Axeleration), statsManager.GetMaxValue(randI, StatType.Axeleration)),
+                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Control), statsManager.GetMaxValue(randI, StatType.Control)));
+            }
+            else if (cmdData.Length > 85 && cmdData[80] < _tankPrefs.Length)
+            {
+                CreateTank(num, cmdData[80], OnlineType.Opponent, cmdData[81], cmdData[82], cmdData[83], cmdData[84], cmdData[85]);
+            }
+        }
+        else
+        {
+            // For a known tank, the packet is decoded from offset 4.
+            _tankMastersDict[num].ConvertToTankMaster(cmdData, 4);
+        }
+    }
+
+    public TankMaster Receiving(byte num)
+    {
+        // Throws KeyNotFoundException for an ID that has not been created.
+        return _tankMastersDict[num];
+    }
+}

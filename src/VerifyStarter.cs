@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VerifyStarter : MonoBehaviour {
+
+	void OnEnable ()
+    {
+        Verify.Instance.StartVerify();
+	}
+}
