@@ -578,6 +578,8 @@ public class BillingManager : SingletonMonoBehaviour<BillingManager>
     private void Init()
     {
         if (IsConected) return;
+        UM_InAppPurchaseManager.Client.OnServiceConnected += OnBillingConnectFinishedAction;
+        UM_InAppPurchaseManager.Client.Connect();
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public class Bullet_0_Stand : Bullet
                 IDamageable target = _hit.transform.GetComponentInParent<IDamageable>();
                 
                 // Only the main player's shells count shots and hits in the HUD.
-                if (_shooter.GetOnlineType() == PlayerType.Main)
+                if (_shooter.GetOnlineType() == OnlineType.Player)
                 {
                     HUDDecorator.Instance.AddShoots();
                 }
@@ -81,7 +81,7 @@ public class Bullet_0_Stand : Bullet
                     }
                     
                     
-                    if (_shooter.GetOnlineType() == PlayerType.Main)
+                    if (_shooter.GetOnlineType() == OnlineType.Player)
                     {
                         HUDDecorator.Instance.AddHits();
                         TankMain target2 = _hit.transform.GetComponentInParent<TankMain>();

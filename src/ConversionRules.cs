@@ -110,4 +110,30 @@ public static class ConversionRules
 		
 		return System.Text.Encoding.UTF8.GetString(stringBytes);
 	}
+
+	// Register reply: [2][account id 8].
+	public static byte[] GetAccountID(byte[] arrBytes)
+	{
+		byte[] bytes = new byte[8];
+		System.Array.Copy(arrBytes, 1, bytes, 0, bytes.Length);
+		return bytes;
+	}
+
+	// Start game reply: [3][room id 8][player id 1][track seed 4].
+	public static byte[] GetRoomID(byte[] arrBytes)
+	{
+		byte[] bytes = new byte[8];
+		System.Array.Copy(arrBytes, 1, bytes, 0, bytes.Length);
+		return bytes;
+	}
+
+	public static byte GetPlayerID(byte[] arrBytes)
+	{
+		return arrBytes[9];
+	}
+
+	public static int GetTrassaNum(byte[] arrBytes)
+	{
+		return GetIntFromBytes(arrBytes, 10);
+	}
 }

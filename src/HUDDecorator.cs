@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using HelpfulScripts;
 
 /// <summary>
 /// Gold rates for one race type: per frag, per hit, per coin, and a fixed amount by finishing
@@ -207,6 +206,7 @@ public class HUDDecorator : SingletonMonoBehaviour<HUDDecorator>
         this._placeText.text = string.Format("{0}/4", value);
 
         _place = value;
+        MenuManager.Instance.RacePlace = value;
 
         UpdatePrize();
     }

@@ -1,4 +1,3 @@
-using HelpfulScripts;
 using UnityEngine;
 using System;
 
@@ -27,7 +26,7 @@ public class MenuManager : SingletonMonoBehaviour<MenuManager>
         }
     }
 
-    public int RacePlace { get; private set; }
+    public int RacePlace { get; set; }
 
     /// <summary>
     /// Показывает меню под индексом i

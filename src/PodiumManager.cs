@@ -84,6 +84,8 @@ public class PodiumManager : MonoBehaviour {
                     Debug.Log("Something wrong :(");
                     break;
             }
+            StatsManager.Instance.SetValue(tankNum, _type, _value + 1);
+            StatsManager.Instance.SaveStats();
 
             return true;
         }
@@ -168,7 +170,8 @@ public class PodiumManager : MonoBehaviour {
         }
 
         public void GetStatForWatch(int tankNum) {
-
+            StatsManager.Instance.SetValueAdd(tankNum, _type, _valueAdd + 1);
+            StatsManager.Instance.SaveStats();
         }
 
         /// <summary>
@@ -177,6 +180,9 @@ public class PodiumManager : MonoBehaviour {
         /// .gameObject throws.
         /// </summary>
         public void StartSettings(int tankNum) {
+            _value = StatsManager.Instance.GetValue(tankNum, _type);
+            _valueAdd = StatsManager.Instance.GetValueAdd(tankNum, _type);
+            _maxValue = StatsManager.Instance.GetMaxValue(tankNum, _type);
             _valueSum = _value + _valueAdd;
             _cellsBlue = new GameObject[_cellsEmpty.Length];
             _cellsGreen = new GameObject[_cellsEmpty.Length];
@@ -289,15 +295,16 @@ public class PodiumManager : MonoBehaviour {
     public void BuyTank() {
         if (_actualTank == 2) {
             if (Wallet.Buy(15000)) {
-
+                SetTankOwned();
                 EventManager.Instance.RaiseOnBuyTank(_actualTank.ToString());
             } else {
                 MenuManager.Instance.ShowMenu(6);
             }
         } else if (_actualTank == 1) {
-            if (Wallet.Buy(25000))
+            if (Wallet.Buy(25000)) {
+                SetTankOwned();
                 EventManager.Instance.RaiseOnBuyTank(_actualTank.ToString());
-            else
+            } else
                 MenuManager.Instance.ShowMenu(6);
         }
 
@@ -314,8 +321,15 @@ public class PodiumManager : MonoBehaviour {
             _tankCostText.text = "25000";
     }
 
+    private void SetTankOwned() {
+        StatsManager.Instance.SetActive(_actualTank, true);
+        StatsManager.Instance.SaveStats();
+    }
+
     public void BuyTankForWatch() {
         EventManager.Instance.RaiseWatchAdsForTank(_actualTank.ToString());
+        StatsManager.Instance.SetActiveAdd(_actualTank, true);
+        StatsManager.Instance.SaveStats();
         ChangeTank(_actualTank);
     }
 

@@ -210,25 +210,25 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 		}
 
 		private void GetAccountID(byte[] cmdData){
-				_accountID = Conversion.bytesToLong (Conversion.GetAccountID (cmdData));
+				_accountID = ConversionRules.BytesToLong (ConversionRules.GetAccountID (cmdData));
 				Debug.Log ("Your accountID = " + _accountID);
 				Encoding encoding = Encoding.UTF8;
-				SendStartGame (Conversion.longToBytes (_accountID), encoding.GetBytes (_deviceID));
+				SendStartGame (ConversionRules.LongToBytes (_accountID), encoding.GetBytes (_deviceID));
 		}
 
 		private void GetStartRace(byte[] cmdData){
-				_roomID = Conversion.bytesToLong (Conversion.GetRoomID (cmdData));
-				_playerID = Conversion.GetPlayerID (cmdData);
+				_roomID = ConversionRules.BytesToLong (ConversionRules.GetRoomID (cmdData));
+				_playerID = ConversionRules.GetPlayerID (cmdData);
 				// The track number is seeded from the server value, so every client in a room
 				// derives the same track in 1..3.
-				System.Random trackRandom = new System.Random ((int)Conversion.GetTrassaNum (cmdData));
+				System.Random trackRandom = new System.Random ((int)ConversionRules.GetTrassaNum (cmdData));
 				_trassaNum = trackRandom.Next (1, 4);
 				// A zero room or player ID means no room yet; the start-game request is resent
 				// after 0.1 s until one is assigned.
 				if (_roomID == 0L || _playerID == 0) {
 						UnityThreadHelper.Dispatcher.Dispatch (() => {
 								Encoding encoding = Encoding.UTF8;
-								StartCoroutine (SendAfter (Conversion.longToBytes (_accountID), encoding.GetBytes (_deviceID), 0.1f));
+								StartCoroutine (SendAfter (ConversionRules.LongToBytes (_accountID), encoding.GetBytes (_deviceID), 0.1f));
 						});
 				} else {
 						Debug.Log ("Your roomID = " + _roomID);
@@ -310,7 +310,7 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 				byte[] userAccBytes = encoding.GetBytes (userAcc);
 				string userInfo = "UserInfo";
 				byte[] userInfoBytes = encoding.GetBytes (userInfo);
-				byte[] userInfoLength = Conversion.shortToBytes ((short)userInfoBytes.Length);
+				byte[] userInfoLength = ConversionRules.ShortToBytes ((short)userInfoBytes.Length);
 				// Layout: command 2, name length byte, name, account length byte, account, 2-byte
 				// info length, info.
 				int size = 2 + userNameBytes.Length + 1 + userAccBytes.Length + userInfoLength.Length + userInfoBytes.Length;
@@ -360,8 +360,8 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 		/// length, payload.
 		/// </summary>
 		public void SendingBytes(byte[] recBytes, byte ID){
-				byte[] roomBytes = Conversion.longToBytes (_roomID);
-				byte[] lengthBytes = Conversion.shortToBytes ((short)recBytes.Length);
+				byte[] roomBytes = ConversionRules.LongToBytes (_roomID);
+				byte[] lengthBytes = ConversionRules.ShortToBytes ((short)recBytes.Length);
 				MemoryStream stream = new MemoryStream (1 + roomBytes.Length + 1 + lengthBytes.Length + recBytes.Length);
 				stream.WriteByte (1);
 				stream.Write (roomBytes, 0, roomBytes.Length);

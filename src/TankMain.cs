@@ -995,7 +995,7 @@ public class TankMain : MonoBehaviour, IDamageable
                 if (_onlineType == OnlineType.Player)
                 {
                     // Activate win scene!
-                    SingletonMonoBehaviour<MenuManager>.Instance.ShowMenu(MenuID.WinWindow);
+                    SingletonMonoBehaviour<MenuManager>.Instance.ShowMenu((int)MenuID.WinWindow);
                 }
             }
 
@@ -1025,7 +1025,7 @@ public class TankMain : MonoBehaviour, IDamageable
     /// </summary>
     private void InputButtons()
     {
-        if (_HUDDecorator.GetInputType() == InputType.Buttons)
+        if ((InputType)_HUDDecorator.GetInputType() == InputType.Buttons)
         {
             // Keyboard and on-screen axes are added together. Forward input is always full, at 1.
             SetMoveVector(new Vector2(Input.GetAxis("Horizontal") + CrossPlatformInputManager.GetAxis("Horizontal"), 1f));

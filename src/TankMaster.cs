@@ -66,39 +66,39 @@ public class TankMaster
         // reader offset together.
         MemoryStream bufferMS = new MemoryStream(84);
 
-        recBytes = Conversion.intToBytes(Position_X);
+        recBytes = ConversionRules.IntToBytes(Position_X);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Position_Y);
+        recBytes = ConversionRules.IntToBytes(Position_Y);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Position_Z);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-
-        recBytes = Conversion.intToBytes(Velocity_X);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Velocity_Y);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Velocity_Z);
+        recBytes = ConversionRules.IntToBytes(Position_Z);
         bufferMS.Write(recBytes, 0, recBytes.Length);
 
-        recBytes = Conversion.intToBytes(Rotation_X);
+        recBytes = ConversionRules.IntToBytes(Velocity_X);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Rotation_Y);
+        recBytes = ConversionRules.IntToBytes(Velocity_Y);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(Rotation_Z);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-
-        recBytes = Conversion.intToBytes(AngularVelocity_X);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(AngularVelocity_Y);
-        bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(AngularVelocity_Z);
+        recBytes = ConversionRules.IntToBytes(Velocity_Z);
         bufferMS.Write(recBytes, 0, recBytes.Length);
 
-        recBytes = Conversion.intToBytes(TargetPosition_X);
+        recBytes = ConversionRules.IntToBytes(Rotation_X);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(TargetPosition_Y);
+        recBytes = ConversionRules.IntToBytes(Rotation_Y);
         bufferMS.Write(recBytes, 0, recBytes.Length);
-        recBytes = Conversion.intToBytes(TargetPosition_Z);
+        recBytes = ConversionRules.IntToBytes(Rotation_Z);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+
+        recBytes = ConversionRules.IntToBytes(AngularVelocity_X);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+        recBytes = ConversionRules.IntToBytes(AngularVelocity_Y);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+        recBytes = ConversionRules.IntToBytes(AngularVelocity_Z);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+
+        recBytes = ConversionRules.IntToBytes(TargetPosition_X);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+        recBytes = ConversionRules.IntToBytes(TargetPosition_Y);
+        bufferMS.Write(recBytes, 0, recBytes.Length);
+        recBytes = ConversionRules.IntToBytes(TargetPosition_Z);
         bufferMS.Write(recBytes, 0, recBytes.Length);
 
         bufferMS.WriteByte(MoveVector_X);
@@ -144,25 +144,25 @@ public class TankMaster
     {
         try
         {
-            Position_X = Conversion.GetIntBytes(arrBytes, offset + 0);
-            Position_Y = Conversion.GetIntBytes(arrBytes, offset + 4);
-            Position_Z = Conversion.GetIntBytes(arrBytes, offset + 8);
+            Position_X = ConversionRules.GetIntFromBytes(arrBytes, offset + 0);
+            Position_Y = ConversionRules.GetIntFromBytes(arrBytes, offset + 4);
+            Position_Z = ConversionRules.GetIntFromBytes(arrBytes, offset + 8);
 
-            Velocity_X = Conversion.GetIntBytes(arrBytes, offset + 12);
-            Velocity_Y = Conversion.GetIntBytes(arrBytes, offset + 16);
-            Velocity_Z = Conversion.GetIntBytes(arrBytes, offset + 20);
+            Velocity_X = ConversionRules.GetIntFromBytes(arrBytes, offset + 12);
+            Velocity_Y = ConversionRules.GetIntFromBytes(arrBytes, offset + 16);
+            Velocity_Z = ConversionRules.GetIntFromBytes(arrBytes, offset + 20);
 
-            Rotation_X = Conversion.GetIntBytes(arrBytes, offset + 24);
-            Rotation_Y = Conversion.GetIntBytes(arrBytes, offset + 28);
-            Rotation_Z = Conversion.GetIntBytes(arrBytes, offset + 32);
+            Rotation_X = ConversionRules.GetIntFromBytes(arrBytes, offset + 24);
+            Rotation_Y = ConversionRules.GetIntFromBytes(arrBytes, offset + 28);
+            Rotation_Z = ConversionRules.GetIntFromBytes(arrBytes, offset + 32);
 
-            AngularVelocity_X = Conversion.GetIntBytes(arrBytes, offset + 36);
-            AngularVelocity_Y = Conversion.GetIntBytes(arrBytes, offset + 40);
-            AngularVelocity_Z = Conversion.GetIntBytes(arrBytes, offset + 44);
+            AngularVelocity_X = ConversionRules.GetIntFromBytes(arrBytes, offset + 36);
+            AngularVelocity_Y = ConversionRules.GetIntFromBytes(arrBytes, offset + 40);
+            AngularVelocity_Z = ConversionRules.GetIntFromBytes(arrBytes, offset + 44);
 
-            TargetPosition_X = Conversion.GetIntBytes(arrBytes, offset + 48);
-            TargetPosition_Y = Conversion.GetIntBytes(arrBytes, offset + 52);
-            TargetPosition_Z = Conversion.GetIntBytes(arrBytes, offset + 56);
+            TargetPosition_X = ConversionRules.GetIntFromBytes(arrBytes, offset + 48);
+            TargetPosition_Y = ConversionRules.GetIntFromBytes(arrBytes, offset + 52);
+            TargetPosition_Z = ConversionRules.GetIntFromBytes(arrBytes, offset + 56);
 
             // Byte section starts at 60 = 15 ints * 4 bytes.
             MoveVector_X = arrBytes[offset + 60];

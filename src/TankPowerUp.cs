@@ -108,31 +108,13 @@ public class TankPowerUp
         }
     }
 
-    /// <summary>
-    /// The byte value of each entry is what gets written to PowerUpType in the network record, so
-    /// the order must not change.
-    /// </summary>
-    public enum PowerUps
-    {
-        None,
-        Speed,
-        Jump,
-        Bomb,
-        Shield,
-        Rocket_NumberOne,
-        Rocket_Next,
-        Rocket_3,
-        Rocket_2,
-        Rocket_1
-    }
-
     public static class PowerUPWeights
     {
         public static byte[,] _powerUPWeights;
 
 
         /// <summary>
-        /// Currently returns 0 (None) for every place, and _powerUPWeights is not read.
+        /// Currently returns 0 (Null) for every place, and _powerUPWeights is not read.
         /// </summary>
         public static byte GetSomePowerUp(int place)
         {
@@ -155,4 +137,22 @@ public class TankPowerUp
         }
 
     }
+}
+
+/// <summary>
+/// The byte value of each entry is what gets written to PowerUpType in the network record, so
+/// the order must not change.
+/// </summary>
+public enum PUType
+{
+    Null,
+    Speed,
+    Jump,
+    Bomb,
+    Shield,
+    Rocket_NumberOne,
+    Rocket_Next,
+    Rocket_3,
+    Rocket_2,
+    Rocket_1
 }

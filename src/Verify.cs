@@ -21,7 +21,7 @@ public class Verify : SingletonMonoBehaviour<Verify> {
 
     [SerializeField] Button[] _nextButtons;
 
-    const string CONFIGS_URL = "http://203.0.113.10/WTRServerConfigs";
+    public static string ConfigsUrl = "http://203.0.113.10/WTRServerConfigs";
     VerifyServers _verifyServers;
     JsonSerializerSettings _jsonSettings = new JsonSerializerSettings()
     {
@@ -57,7 +57,7 @@ public class Verify : SingletonMonoBehaviour<Verify> {
         SetActiveNoInternetWindow(false);
         SetActiveUpdateWindow(false);
 
-        WWW www = new WWW(CONFIGS_URL);
+        WWW www = new WWW(ConfigsUrl);
 
         yield return www;
 

@@ -62,7 +62,7 @@ namespace GameUI.Shop
         {
             // The purchase is ignored while the store is not connected or when no product was
             // found.
-            if (!global::Shop.ShopController.Instance.IsConnected || _product == null)
+            if (!UM_InAppPurchaseManager.Client.IsConnected || _product == null)
             {
                 return;
             }

@@ -1,0 +1,7 @@
+public enum CellState
+{
+    empty,
+    full,
+    ad,
+    noActive
+}

@@ -1,0 +1,8 @@
+namespace Core.ContinuousEffects
+{
+    public enum ContinuousEffectType
+    {
+        Speed,
+        Shield
+    }
+}

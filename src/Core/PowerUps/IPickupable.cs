@@ -1,0 +1,7 @@
+namespace Core.PowerUps
+{
+    public interface IPickupable
+    {
+        void Pickup(TankMain tank);
+    }
+}

@@ -1,0 +1,8 @@
+namespace GameNotification
+{
+    public interface INotificationView
+    {
+        void Show();
+        void Hide();
+    }
+}

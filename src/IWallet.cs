@@ -1,0 +1,7 @@
+namespace AssemblyCSharp
+{
+    public interface IWallet
+    {
+        void AddGold(int count);
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Kept in PlayerPrefs "InputType" as its int.
+/// </summary>
+public enum InputType
+{
+    Tilt = 0,
+    Buttons = 1
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Indexes of MenuManager's menus.
+/// </summary>
+public enum MenuID
+{
+    WinWindow = 4
+}
