@@ -174,7 +174,7 @@ public static class MainScene
         Add<ViewFactory>(Go("ViewFactory", managers), "_infoView", Prefabs.InfoView, "_infoController", tooltips);
 
         // The example scripts: the wheel and the two tweens.
-        Transform ex = Go("Examples", root.transform, 0f, -100f, 0f).transform;
+        Transform ex = Go("Examples", root.transform, -300f, 0f, 0f).transform;
         GameObject wheel = Go("Wheel", ex);
         wheel.AddComponent<Rigidbody>().useGravity = false;
         Add<ExampleWheelController>(wheel, "acceleration", 20f, "motionVectorRenderer", Prefabs.Renderer(wheel, "WheelMotion"));

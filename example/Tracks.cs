@@ -88,8 +88,7 @@ public static class Tracks
         GameObject bonus = At(name, parent, along * _length / 4f, lane, 0f, 0.5f);
         Prefabs.Trigger(bonus, new Vector3(2f, 2f, 2f));
         Prefabs.Renderer(bonus, typeof(T).Name);
-        Add<T>(bonus, fields);
-        Set(bonus.GetComponent<T>(), "_pickupEffectPrefab", Prefabs.Pickup);
+        Set(Add<T>(bonus, fields), "_pickupEffectPrefab", Prefabs.Pickup);
         return bonus;
     }
 

@@ -22,7 +22,8 @@ public static class Settings
     }
 
     /// <summary>
-    /// PlayerPrefs holds no long, so the UTC ticks are kept as a string. Never saved reads as now.
+    /// PlayerPrefs holds no long, so the UTC ticks are kept as a string. Never saved reads as the
+    /// earliest time, so a first start has had all the time it needs to refill.
     /// </summary>
     public static DateTime GetRealTime()
     {
@@ -31,7 +32,7 @@ public static class Settings
         {
             return new DateTime(ticks, DateTimeKind.Utc);
         }
-        return DateTime.UtcNow;
+        return DateTime.MinValue;
     }
 
     public static void SetRealTime(DateTime time)
