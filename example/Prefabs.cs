@@ -64,8 +64,8 @@ public static class Prefabs
         GameObject hull = Go("Hull", dots);
         hull.layer = 9;
         BoxCollider box = hull.AddComponent<BoxCollider>();
-        box.center = new Vector3(0f, 0.75f, 0f);
-        box.size = new Vector3(2.4f, 1.5f, 4f);
+        box.center = new Vector3(0f, 1f, 0f);
+        box.size = new Vector3(2.4f, 2f, 4f);
         Renderer[] meshes =
         {
             Renderer(body, "Hull" + type), Renderer(tower, "Tower" + type), Renderer(cannon, "Cannon"),

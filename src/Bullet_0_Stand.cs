@@ -46,11 +46,6 @@ public class Bullet_0_Stand : Bullet
 
                 IDamageable target = _hit.transform.GetComponentInParent<IDamageable>();
                 
-                // Only the main player's shells count shots and hits in the HUD.
-                if (_shooter.GetOnlineType() == OnlineType.Player)
-                {
-                    HUDDecorator.Instance.AddShoots();
-                }
                 if (target != null)
                 {
                     // Damage rises by 4 per level, from 20 at level 0 to 40 at level 5; any other
@@ -94,7 +89,13 @@ public class Bullet_0_Stand : Bullet
                         }
                     }
                 }
-                
+                // Only the main player's shells count shots and hits in the HUD. The shot is
+                // counted after its hit, so the accuracy shown includes it.
+                if (_shooter.GetOnlineType() == OnlineType.Player)
+                {
+                    HUDDecorator.Instance.AddShoots();
+                }
+
                 Bang(i, target);
             }
         }

@@ -117,7 +117,17 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 		/// through the dispatcher.
 		/// </summary>
 		private void ReceiveCallback(IAsyncResult AR){
-				int received = _clientSocket.EndReceive (AR);
+				int received;
+				// A receive still pending when EndGame or a new SetupServer shuts or closes the
+				// socket ends here.
+				try {
+						received = _clientSocket.EndReceive (AR);
+				} catch (Exception) {
+						return;
+				}
+				if (received == 0) {
+						return;
+				}
 				byte[] data = new byte[received];
 				Buffer.BlockCopy (_recieveBuffer, 0, data, 0, received);
 				int lineStart = 0;

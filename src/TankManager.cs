@@ -101,9 +101,10 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
 
     public void GetBytes(byte[] cmdData)
     {
-        // Byte 1 holds the tank ID; 0 means no tank and is ignored.
+        // Byte 1 holds the tank ID; 0 means no tank and is ignored, as is every datagram that
+        // comes before the track has loaded.
         byte num = cmdData[1];
-        if (num == 0)
+        if (num == 0 || FindObjectOfType<TrackManager>() == null)
         {
             return;
         }

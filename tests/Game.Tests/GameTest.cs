@@ -1,0 +1,131 @@
+// The shared fixture: an empty engine before each test, and the host example's start (its
+// prefabs, track scenes and main scene builders) for the tests that play the game.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    protected static readonly string Root = FindRoot();
+
+    protected GameTest()
+    {
+        EngineHost.Reset();
+        EngineHost.FrameStep = 0.02f;
+        Resources.Folder = Path.Combine(Root, "src", "Resources");
+        Shader.Register("Standard");
+        // No config server unless a test starts one: the address is a file that is not there.
+        Verify.ConfigsUrl = Path.Combine(Root, "tests", "no-config-server");
+    }
+
+    public virtual void Dispose()
+    {
+        EngineHost.Reset();
+    }
+
+    // As Program.Main does: prefabs, tracks 1-3, the main scene, then a second of frames (the
+    // energy is read once a second).
+    protected static void Start(Action beforeFrames = null, int frames = 60)
+    {
+        Prefabs.Build();
+        for (int i = 1; i <= 3; i++)
+        {
+            int track = i;
+            SceneManager.RegisterScene(track, () => Tracks.Build(track));
+        }
+        MainScene.Build();
+        beforeFrames?.Invoke();
+        Frames(frames);
+    }
+
+    // An offline race (the PlayOffline button), run to the end of its countdown; the player's tank.
+    protected static TankMain Race()
+    {
+        Start();
+        Get<TCPConnect>("TCPConnect").StartRaceOffline();
+        Frames(340);
+        return Tanks()[0];
+    }
+
+    // The live tanks by server id (the player's 11 first offline).
+    protected static TankMain[] Tanks()
+    {
+        TankMain[] tanks = UnityEngine.Object.FindObjectsOfType<TankMain>();
+        Array.Sort(tanks, (a, b) => a.GetServerID().CompareTo(b.GetServerID()));
+        return tanks;
+    }
+
+    // Puts a tank somewhere, as driving there would, and lets the triggers fire.
+    protected static void Carry(TankMain tank, Vector3 position, int frames = 2)
+    {
+        Rigidbody rb = tank.GetRigidBody();
+        rb.position = position;
+        rb.velocity = Vector3.zero;
+        Frames(frames);
+    }
+
+    protected static void Frames(int n)
+    {
+        EngineHost.RunFrames(n);
+    }
+
+    // Frames until the condition holds, for work that other threads finish (sockets, HTTP).
+    protected static bool Until(Func<bool> done, double seconds = 10)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done() && watch.Elapsed.TotalSeconds < seconds)
+        {
+            EngineHost.RunFrame();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    // What the editor's context menu item of that name runs.
+    protected static void ContextMenu(object target, string item)
+    {
+        target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            .Single(m => m.GetCustomAttribute<UnityEngine.ContextMenu>()?.menuItem == item).Invoke(target, null);
+    }
+
+    protected static GameObject Find(string name)
+    {
+        return Host.Find(name);
+    }
+
+    protected static T Get<T>(string name)
+    {
+        return Host.Find(name).GetComponent<T>();
+    }
+
+    protected static bool On(string name)
+    {
+        return Host.Find(name).activeSelf;
+    }
+
+    protected static string Text(string name)
+    {
+        return Get<Text>(name).text;
+    }
+
+    private static string FindRoot()
+    {
+        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+        {
+            if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources")))
+            {
+                return d.FullName;
+            }
+        }
+        throw new DirectoryNotFoundException("src/Resources not found above " + AppContext.BaseDirectory);
+    }
+}
