@@ -32,17 +32,10 @@ public abstract class GameTest : IDisposable
         EngineHost.Reset();
     }
 
-    // As Program.Main does: prefabs, tracks 1-3, the main scene, then a second of frames (the
-    // energy is read once a second).
+    // The host's start, then a second of frames (the energy is read once a second).
     protected static void Start(Action beforeFrames = null, int frames = 60)
     {
-        Prefabs.Build();
-        for (int i = 1; i <= 3; i++)
-        {
-            int track = i;
-            SceneManager.RegisterScene(track, () => Tracks.Build(track));
-        }
-        MainScene.Build();
+        Program.Build();
         beforeFrames?.Invoke();
         Frames(frames);
     }

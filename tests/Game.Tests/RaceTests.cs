@@ -157,6 +157,12 @@ public class RaceTests : GameTest
         // Pickups: a power-up by place, a healer, a puddle that slows for a second, a speed line
         // that boosts a tank coming from in front of it.
         Carry(player, Find("PowerUp_0").transform.position);
+        if (Shown(PUType.Null))
+        {
+            // A roll of 100 in 0..100 falls through the table: the next pickup, 5 s later.
+            Frames(251);
+            Carry(player, Find("PowerUp_0").transform.position);
+        }
         Assert.False(Shown(PUType.Null));
         player.Damage(50f);
         Carry(player, Find("Healer_0").transform.position);
