@@ -45,8 +45,6 @@ public static class MainScene
             "_menuUnits", new[] { Menu(main), Menu(garage), Menu(podium), Menu(shop), Menu(win, true), Menu(hud),
                 Menu(noGold, true), Menu(rateUs, true), Menu(noEnergy, true) },
             "GyroGUI", Ui("GyroGUI", hud.transform), "ButtonGUI", Ui("ButtonGUI", hud.transform));
-        Btn("FireButton", Find("ButtonGUI").transform);
-        Btn("PowerUpButton", Find("ButtonGUI").transform);
 
         // Main menu: gold, energy, play and track buttons, sound and language.
         Transform m = main.transform;
@@ -58,7 +56,6 @@ public static class MainScene
         GameObject[] energyCells = Enumerable.Range(1, 5).Select(i => Ui("EnergyCell" + i, energy)).ToArray();
         Add<EnergyManager>(Go("Energy", managers), "textTime", Txt("EnergyTime", energy), "fullCells", energyCells);
         Add<ShowInfoButton>(Ui("EnergyInfo", energy), "_bodyKey", "Tooltip.Energy");
-        Btn("PlayOffline", m);
         Button playOnline = Btn("PlayOnline", m);
         Button[] trackButtons = Enumerable.Range(1, 3).Select(i => Btn("Track" + i, m)).ToArray();
         Image[] trackImages = Enumerable.Range(1, 3).Select(i => Img("Track" + i + "Bg", m)).ToArray();
@@ -98,11 +95,9 @@ public static class MainScene
             "_waitingWindow", Ui("WaitingWindow", h, false), "_pingWindow", Ui("PingWindow", h, false),
             "_fragsText", Txt("Frags", h, "0"), "_accuracyText", Txt("Accuracy", h, "0%"), "_prizeText", Txt("Prize", w),
             "_finalPlaceGO", Enumerable.Range(1, 4).Select(i => Ui("Place" + i, w, false)).ToArray(), "_powerUpsBtns", powerUps);
-        Btn("GetGold", w);
         Add<RateUsUIListener>(win);
         Add<RateUsUIController>(Go("RateUsController", managers), "_menuID", 7);
         Add<RateUsUIView>(rateUs);
-        Btn("NoGoldOk", noGold.transform);
 
         // Garage: stat rows with six cells, the tank cells, buy and ad buttons, tooltips.
         Transform g = garage.transform;
@@ -114,11 +109,8 @@ public static class MainScene
             return Set(new TankCell(), "_tankType", i, "_name", "Tank " + i, "_lockImage", Ui("Lock" + i, c),
                 "_podium", Ui("Podium" + i, c), "_targetImage", Img("TankImage" + i, c));
         }).ToArray();
-        GameObject owned = Ui("Owned", g);
-        Btn("StartRace", owned.transform);
         GameObject notOwned = Ui("NotOwned", g);
-        Btn("BuyTank", notOwned.transform);
-        Buttons buttons = Set(new Buttons(), "_buyedButtons", owned, "_nonBuyedButtons", notOwned,
+        Buttons buttons = Set(new Buttons(), "_buyedButtons", Ui("Owned", g), "_nonBuyedButtons", notOwned,
             "_tankCostText", Txt("TankCost", notOwned.transform), "_startForWatchButton", Ui("StartForWatch", g), "_watchButton", Ui("WatchTank", g));
         GarageManager garageManager = Add<GarageManager>(garage, "_stats", stats, "_tanks", cells, "_buttons", buttons);
         Add<TanksRotator>(Ui("GaragePodiums", g), "_podiumTrans", cells.Select((c, i) => Find("Podium" + i).transform).ToArray(),

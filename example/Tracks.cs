@@ -23,7 +23,7 @@ public static class Tracks
     {
         _straight = Straight[track];
         _radius = Radius[track];
-        float length = _length = 2f * _straight + 2f * Mathf.PI * _radius;
+        _length = 2f * _straight + 2f * Mathf.PI * _radius;
         GameObject root = Go("Track" + track);
         root.SetActive(false);
         Transform r = root.transform;
@@ -48,15 +48,15 @@ public static class Tracks
             lists[k].ReturnDots = new List<Transform>();
             for (int i = 0; i < CheckPoints; i++)
             {
-                GameObject checkPoint = At("CheckPoint_" + i, points, i * length / CheckPoints, Lane[k]);
+                GameObject checkPoint = At("CheckPoint_" + i, points, i * _length / CheckPoints, Lane[k]);
                 checkPoint.tag = "CheckPoint";
                 Prefabs.Trigger(checkPoint, new Vector3(16f, 5f, 4f));
                 lists[k].CheckPoints.Add(checkPoint.transform);
-                lists[k].ReturnDots.Add(At("ReturnDot_" + i, dots, i * length / CheckPoints, Lane[k], Back[k], 0.5f).transform);
+                lists[k].ReturnDots.Add(At("ReturnDot_" + i, dots, i * _length / CheckPoints, Lane[k], Back[k], 0.5f).transform);
             }
         }
         Add<TrackManager>(Go("TrackManager", r), "_startDot", At("StartDot", r, 0f, 0f).transform,
-            "_finishDot", At("FinishDot", r, length - 1f, 0f).transform, "_checkPointsParent", parent, "allStructs", lists);
+            "_finishDot", At("FinishDot", r, _length - 1f, 0f).transform, "_checkPointsParent", parent, "allStructs", lists);
 
         // Power-ups on the first quarter of the loop, one in each lane.
         for (int k = 0; k < 4; k++)
@@ -92,16 +92,6 @@ public static class Tracks
         return bonus;
     }
 
-    private static float Cos(float a)
-    {
-        return (float)System.Math.Cos(a);
-    }
-
-    private static float Sin(float a)
-    {
-        return (float)System.Math.Sin(a);
-    }
-
     // An object at distance s along the loop, facing the way round, moved sideways into a lane.
     private static GameObject At(string name, Transform parent, float s, float lane, float back = 0f, float up = 0f)
     {
@@ -115,8 +105,8 @@ public static class Tracks
         else if ((s -= straight) < half)
         {
             float a = s / r;
-            pos = new Vector3(r - r * Cos(a), 0f, straight + r * Sin(a));
-            dir = new Vector3(Sin(a), 0f, Cos(a));
+            pos = new Vector3(r - r * Mathf.Cos(a), 0f, straight + r * Mathf.Sin(a));
+            dir = new Vector3(Mathf.Sin(a), 0f, Mathf.Cos(a));
         }
         else if ((s -= half) < straight)
         {
@@ -126,8 +116,8 @@ public static class Tracks
         else
         {
             float a = (s - straight) / r;
-            pos = new Vector3(r + r * Cos(a), 0f, -r * Sin(a));
-            dir = new Vector3(-Sin(a), 0f, -Cos(a));
+            pos = new Vector3(r + r * Mathf.Cos(a), 0f, -r * Mathf.Sin(a));
+            dir = new Vector3(-Mathf.Sin(a), 0f, -Mathf.Cos(a));
         }
         Quaternion rotation = Quaternion.LookRotation(dir);
         GameObject go = Go(name, parent);

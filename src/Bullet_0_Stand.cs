@@ -95,7 +95,7 @@ public class Bullet_0_Stand : Bullet
                 {
                     HUDDecorator.Instance.AddShoots();
                 }
-
+                
                 Bang(i, target);
             }
         }

@@ -1,60 +1,25 @@
 // Stand-in for the game's servers: the HTTP config server that Verify asks for WTRServerConfigs.
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace GameServer
 {
-    public class ConfigServer
+    public class ConfigServer : LoopbackServer
     {
         private const string PATH = "/WTRServerConfigs";
-        private readonly TcpListener _listener;
         private readonly string _configPath;
         private readonly int _multiplayerPort;
 
-        public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
-
-        public ConfigServer(int port, string configPath, int multiplayerPort)
+        public ConfigServer(int port, string configPath, int multiplayerPort) : base("http", port)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
             _configPath = configPath;
             _multiplayerPort = multiplayerPort;
         }
 
-        public void Start()
-        {
-            _listener.Start();
-            Console.WriteLine("http: listening on 127.0.0.1:" + Port);
-            Task.Run(AcceptLoop);
-        }
-
-        public void Stop()
-        {
-            _listener.Stop();
-        }
-
-        private async Task AcceptLoop()
-        {
-            while (true)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await _listener.AcceptTcpClientAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Answer(client));
-            }
-        }
-
-        private void Answer(TcpClient client)
+        protected override void Serve(TcpClient client)
         {
             using (client)
             {

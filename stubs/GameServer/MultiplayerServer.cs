@@ -2,17 +2,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace GameServer
 {
-    public class MultiplayerServer
+    public class MultiplayerServer : LoopbackServer
     {
         private static readonly byte[] PLAYER_IDS = { 11, 22, 33, 44 };
 
-        private readonly TcpListener _listener;
         private readonly object _lock = new object();
         private readonly Dictionary<long, Room> _rooms = new Dictionary<long, Room>();
         private readonly Random _random = new Random();
@@ -20,40 +19,13 @@ namespace GameServer
         private long _lastAccountID;
         private long _lastRoomID;
 
-        public int Port { get { return ((IPEndPoint)_listener.LocalEndpoint).Port; } }
-
-        public MultiplayerServer(int port)
+        public MultiplayerServer(int port) : base("tcp", port)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
         }
 
-        public void Start()
+        protected override void Serve(TcpClient tcpClient)
         {
-            _listener.Start();
-            Console.WriteLine("tcp: listening on 127.0.0.1:" + Port);
-            Task.Run(AcceptLoop);
-        }
-
-        public void Stop()
-        {
-            _listener.Stop();
-        }
-
-        private async Task AcceptLoop()
-        {
-            while (true)
-            {
-                TcpClient tcpClient;
-                try
-                {
-                    tcpClient = await _listener.AcceptTcpClientAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Serve(new Client(tcpClient)));
-            }
+            _ = Serve(new Client(tcpClient));
         }
 
         /// <summary>
@@ -127,12 +99,9 @@ namespace GameServer
             int offset = 1;
             string userName = ConversionRules.GetShortStringFromBytes(command, ref offset);
             string userAcc = ConversionRules.GetShortStringFromBytes(command, ref offset);
-            lock (_lock)
-            {
-                client.AccountID = ++_lastAccountID;
-            }
-            Console.WriteLine("tcp: " + client.Name + " register " + userName + " " + userAcc + " -> account " + client.AccountID);
-            client.Send(Join(new byte[] { 2 }, ConversionRules.LongToBytes(client.AccountID)));
+            long accountID = Interlocked.Increment(ref _lastAccountID);
+            Console.WriteLine("tcp: " + client.Name + " register " + userName + " " + userAcc + " -> account " + accountID);
+            client.Send(Join(new byte[] { 2 }, ConversionRules.LongToBytes(accountID)));
         }
 
         // [3][account 8][device length][device] -> [3][room id 8][player id 1][track seed 4]
@@ -254,7 +223,6 @@ namespace GameServer
         {
             public readonly string Name;
             public readonly NetworkStream Stream;
-            public long AccountID;
             public Room Room;
             public byte PlayerID;
             private readonly TcpClient _tcpClient;

@@ -20,8 +20,6 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default,
-        Verbose,
         ErrorsOnly
     }
 
@@ -32,12 +30,10 @@ namespace DG.Tweening
         private static readonly List<Tween> _fresh = new List<Tween>();
         private static DOTweenComponent _runner;
         private static bool _safeMode = true;
-        private static LogBehaviour _logBehaviour = LogBehaviour.ErrorsOnly;
 
         public static void Init(bool recycleAllByDefault, bool useSafeMode, LogBehaviour logBehaviour)
         {
             _safeMode = useSafeMode;
-            _logBehaviour = logBehaviour;
         }
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
@@ -75,10 +71,9 @@ namespace DG.Tweening
                     {
                         done = tween.Advance(deltaTime);
                     }
-                    catch (Exception e) when (_safeMode)
+                    catch (Exception) when (_safeMode)
                     {
-                        // Safe mode kills a tween whose target broke instead of stopping the loop.
-                        if (_logBehaviour != LogBehaviour.ErrorsOnly) Debug.LogWarning("DOTween: tween killed: " + e.Message);
+                        // Safe mode kills a tween whose target broke instead of stopping the loop; ErrorsOnly keeps it quiet.
                         done = true;
                     }
                 }
@@ -112,9 +107,8 @@ namespace DG.Tweening
         internal abstract float LoopDuration { get; }
         internal virtual bool TargetLost { get { return false; } }
 
-        public float Duration(bool includeLoops = true)
+        public float Duration()
         {
-            if (!includeLoops) return LoopDuration;
             return Loops < 0 ? float.PositiveInfinity : LoopDuration * Loops;
         }
 

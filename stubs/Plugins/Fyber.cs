@@ -150,7 +150,6 @@ namespace FyberPlugin
     public class Ad
     {
         private readonly bool _notifyUser;
-        private bool _played;
 
         internal Ad(AdFormat format, bool notifyUser)
         {
@@ -160,15 +159,9 @@ namespace FyberPlugin
 
         public AdFormat AdFormat { get; private set; }
 
-        // Each ad plays once, and is watched to its end at once.
+        // Each ad is watched to its end at once.
         public void Start()
         {
-            if (_played)
-            {
-                FyberCallback.RaiseNativeError("ad " + AdFormat + " was already shown");
-                return;
-            }
-            _played = true;
             FyberLogger.Log("ad shown: " + AdFormat);
             if (_notifyUser) Debug.Log("[Fyber] Thanks for watching!");
             FyberCallback.RaiseAdFinished(new AdResult(AdFormat, AdStatus.OK, "CLOSE_FINISHED"));
@@ -191,13 +184,9 @@ namespace FyberPlugin
 
     public static class FyberCallback
     {
+        // Never raised: the ads here do not fail.
         public static event Action<string> NativeError;
         public static event Action<AdResult> AdFinished;
-
-        internal static void RaiseNativeError(string message)
-        {
-            if (NativeError != null) NativeError(message);
-        }
 
         internal static void RaiseAdFinished(AdResult result)
         {

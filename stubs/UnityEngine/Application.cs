@@ -10,40 +10,36 @@ namespace UnityEngine
     // Advanced by the frame loop; nothing here reads the wall clock.
     public static class Time
     {
+        private const float FixedStep = 0.02f;
+
         private static double _time;
         private static double _fixedTime;
-        private static double _unscaledTime;
-        private static double _levelLoadTime;
         private static float _deltaTime;
-        private static float _unscaledDeltaTime;
         private static bool _inFixedStep;
-        private static float _fixedDeltaTime = 0.02f;
-        private static float _timeScale = 1f;
         private static int _frameCount;
 
         // Inside FixedUpdate, time and deltaTime are those of the fixed step, as in Unity.
         public static float time { get { return (float)timeAsDouble; } }
         internal static double timeAsDouble { get { return _inFixedStep ? _fixedTime : _time; } }
-        public static float deltaTime { get { return _inFixedStep ? _fixedDeltaTime : _deltaTime; } }
-        public static float fixedDeltaTime { get { return _fixedDeltaTime; } set { _fixedDeltaTime = value; } }
-        public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return (float)(_time - _levelLoadTime); } }
-        public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0f, value); } }
+        public static float deltaTime { get { return _inFixedStep ? FixedStep : _deltaTime; } }
+        public static float fixedDeltaTime { get { return FixedStep; } }
+        // Time is never scaled here, so the unscaled clock is the frame clock.
+        public static float unscaledDeltaTime { get { return _deltaTime; } }
+        public static float realtimeSinceStartup { get { return (float)_time; } }
+        // Only a single (not additive) load restarts it, and there is none here.
+        public static float timeSinceLevelLoad { get { return (float)_time; } }
         public static int frameCount { get { return _frameCount; } }
 
         internal static void BeginFrame(float step)
         {
             _frameCount++;
-            _unscaledDeltaTime = step;
-            _unscaledTime += step;
-            _deltaTime = step * _timeScale;
-            _time += _deltaTime;
+            _deltaTime = step;
+            _time += step;
         }
 
         internal static void BeginFixedStep()
         {
-            _fixedTime += _fixedDeltaTime;
+            _fixedTime += FixedStep;
             _inFixedStep = true;
         }
 
@@ -52,62 +48,35 @@ namespace UnityEngine
             _inFixedStep = false;
         }
 
-        internal static void LevelLoaded()
-        {
-            _levelLoadTime = _time;
-        }
-
         internal static void Reset()
         {
-            _time = _fixedTime = _unscaledTime = _levelLoadTime = 0;
-            _deltaTime = _unscaledDeltaTime = 0f;
-            _fixedDeltaTime = 0.02f;
-            _timeScale = 1f;
+            _time = _fixedTime = 0;
+            _deltaTime = 0f;
             _frameCount = 0;
         }
     }
 
-    public enum LogType
-    {
-        Error = 0,
-        Assert = 1,
-        Warning = 2,
-        Log = 3,
-        Exception = 4
-    }
-
-    // Each line goes to Console.Out and to Application.logMessageReceived.
+    // Each line goes to Console.Out, marked with its kind unless it is a plain log.
     public static class Debug
     {
         private static readonly object _lock = new object();
 
-        public static void Log(object message) { Write(LogType.Log, message, ""); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message, ""); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), ""); }
-        public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, ""); }
-        public static void LogError(object message) { Write(LogType.Error, message, ""); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message, ""); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), ""); }
+        public static void Log(object message) { Write("", message, ""); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args), ""); }
+        public static void LogError(object message) { Write("[Error] ", message, ""); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("[Error] ", string.Format(format, args), ""); }
 
         public static void LogException(Exception exception)
         {
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+            Write("[Exception] ", exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
         }
 
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
-
-        private static void Write(LogType type, object message, string stackTrace)
+        private static void Write(string prefix, object message, string stackTrace)
         {
             string text = message != null ? message.ToString() : "Null";
-            string prefix = type == LogType.Log ? "" : "[" + type + "] ";
             lock (_lock)
             {
                 Console.Out.WriteLine(prefix + text + (stackTrace.Length > 0 ? Environment.NewLine + stackTrace : ""));
-                Application.RaiseLog(text, stackTrace, type);
             }
         }
     }
@@ -123,20 +92,14 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
         // The machine's UI language; the host may set another.
         public static SystemLanguage systemLanguage { get; set; } = DetectLanguage();
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return false; } }
 
         public static NetworkReachability internetReachability
@@ -147,15 +110,6 @@ namespace UnityEngine
         public static void Quit()
         {
             Debug.Log("Application.Quit");
-        }
-
-        internal static void RaiseLog(string condition, string stackTrace, LogType type)
-        {
-            LogCallback handler = logMessageReceived;
-            if (handler != null)
-            {
-                handler(condition, stackTrace, type);
-            }
         }
 
         private static SystemLanguage DetectLanguage()

@@ -34,15 +34,12 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        private Dictionary<string, float> _parameters = new Dictionary<string, float>();
+        private readonly Dictionary<string, float> _parameters;
 
-        // Host API: the exposed parameters and their start values; none when not given.
-        public AudioMixer(IDictionary<string, float> exposedParameters = null)
+        // Host API: the exposed parameters and their start values.
+        public AudioMixer(IDictionary<string, float> exposedParameters)
         {
-            if (exposedParameters != null)
-            {
-                _parameters = new Dictionary<string, float>(exposedParameters);
-            }
+            _parameters = new Dictionary<string, float>(exposedParameters);
         }
 
         public bool SetFloat(string name, float value)

@@ -4,12 +4,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.SceneManagement;
-using UnityStandardAssets.CrossPlatformInput;
 
 namespace UnityEngine
 {
     public static class EngineHost
     {
+        // Time.deltaTime of one frame.
+        private const float FrameStep = 0.02f;
+
         private class Timer
         {
             public MonoBehaviour Owner;
@@ -26,9 +28,6 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, double>> _doomed = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static double _fixedPending;
-
-        // Time.deltaTime of one frame.
-        public static float FrameStep { get; set; } = 0.02f;
 
         public static void RunFrames(int n)
         {
@@ -128,7 +127,6 @@ namespace UnityEngine
             Shader.ForgetRegistered();
             PlayerPrefs.DeleteAll();
             Input.Reset();
-            CrossPlatformInputManager.Reset();
             Time.Reset();
         }
 
@@ -206,7 +204,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, mb);
+                Debug.LogException(e);
                 return null;
             }
         }
@@ -253,7 +251,7 @@ namespace UnityEngine
                 catch (Exception e)
                 {
                     // An exception ends the whole coroutine.
-                    Debug.LogException(e, c.Owner);
+                    Debug.LogException(e);
                     c.Done = true;
                     c.Owner._routines.Remove(c);
                 }
@@ -297,7 +295,6 @@ namespace UnityEngine
                 object wait = c.Wait;
                 bool ready = wait is WaitForSeconds ? Time.timeAsDouble >= c.ResumeAt - 1e-6
                     : wait is AsyncOperation ? ((AsyncOperation)wait).isDone
-                    : wait is Coroutine ? ((Coroutine)wait).Done
                     : true;
                 if (ready)
                 {
@@ -312,22 +309,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
         {
             _timers.Add(new Timer { Owner = owner, Method = method, At = Time.timeAsDouble + time, Rate = rate });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (Timer t in _timers)
-            {
-                if (t.Owner == owner && (method == null || t.Method == method))
-                {
-                    t.Done = true;
-                }
-            }
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _timers.Exists(t => !t.Done && t.Owner == owner && (method == null || t.Method == method));
         }
 
         // Due calls run while the object is active; a repeating one is due again rate seconds later.
@@ -400,8 +381,7 @@ namespace UnityEngine
                 return;
             }
 
-            List<GameObject> tree = new List<GameObject>();
-            Collect(go, tree);
+            GameObject[] tree = Array.ConvertAll(go.GetComponentsInChildren<Transform>(true), t => t._gameObject);
             foreach (GameObject g in tree)
             {
                 g._dying = true;
@@ -420,11 +400,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour mb in scripts)
             {
-                if (mb._isOn)
-                {
-                    mb._isOn = false;
-                    Call(mb, "OnDisable");
-                }
+                mb.TurnOff();
             }
             foreach (MonoBehaviour mb in scripts)
             {
@@ -447,27 +423,13 @@ namespace UnityEngine
 
         private static void Retire(MonoBehaviour mb)
         {
-            if (mb._isOn)
-            {
-                mb._isOn = false;
-                Call(mb, "OnDisable");
-            }
+            mb.TurnOff();
             mb.StopAllCoroutines();
-            CancelInvokes(mb, null);
             if (mb._awoken)
             {
                 Call(mb, "OnDestroy");
             }
             mb._destroyed = true;
-        }
-
-        private static void Collect(GameObject go, List<GameObject> into)
-        {
-            into.Add(go);
-            foreach (Transform child in go._transform._children)
-            {
-                Collect(child._gameObject, into);
-            }
         }
         #endregion
     }

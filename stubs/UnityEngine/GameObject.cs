@@ -6,12 +6,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> _components = new List<Component>();
@@ -23,10 +17,6 @@ namespace UnityEngine
         internal int _scene;
         private string _tag = "Untagged";
         private int _layer;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, Type.EmptyTypes)
         {
@@ -115,20 +105,14 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (t != null && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
+            // The transform (plain or Rect) is made with the object.
             if (typeof(Transform).IsAssignableFrom(componentType))
             {
-                if (componentType == typeof(RectTransform) && !(_transform is RectTransform))
-                {
-                    ReplaceTransform(new RectTransform());
-                }
                 return _transform;
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
@@ -140,28 +124,6 @@ namespace UnityEngine
                 mb.Refresh();
             }
             return c;
-        }
-
-        private void ReplaceTransform(Transform t)
-        {
-            Transform old = _transform;
-            t._gameObject = this;
-            t._localPosition = old._localPosition;
-            t._localRotation = old._localRotation;
-            t._localScale = old._localScale;
-            t._parent = old._parent;
-            if (t._parent != null)
-            {
-                t._parent._children[t._parent._children.IndexOf(old)] = t;
-            }
-            foreach (Transform child in old._children)
-            {
-                child._parent = t;
-                t._children.Add(child);
-            }
-            _components[_components.IndexOf(old)] = t;
-            _transform = t;
-            old._destroyed = true;
         }
 
         public Component GetComponent(Type type)
@@ -181,147 +143,83 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return _components.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
-            return Array.ConvertAll(GetComponents(typeof(T)), c => (T)(object)c);
+            return _components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
         }
 
         // Depth first from this object; inactive objects only when asked.
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            List<Component> found = new List<Component>();
+            List<T> found = new List<T>();
             if (includeInactive || ActiveChain)
             {
-                CollectInChildren(type, includeInactive, found);
+                CollectInChildren(includeInactive, found);
             }
             return found.ToArray();
         }
 
-        private void CollectInChildren(Type type, bool includeInactive, List<Component> found)
+        private void CollectInChildren<T>(bool includeInactive, List<T> found)
         {
-            foreach (Component c in _components)
-            {
-                if (type.IsInstanceOfType(c))
-                {
-                    found.Add(c);
-                }
-            }
+            found.AddRange(GetComponents<T>());
             foreach (Transform child in _transform._children)
             {
                 if (includeInactive || child._gameObject._activeSelf)
                 {
-                    child._gameObject.CollectInChildren(type, includeInactive, found);
+                    child._gameObject.CollectInChildren(includeInactive, found);
                 }
             }
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            Component[] all = GetComponentsInChildren(type, includeInactive);
-            return all.Length > 0 ? all[0] : null;
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+            T[] all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default(T);
         }
 
-        public Component GetComponentInParent(Type type, bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
-            if (!includeInactive && !ActiveChain)
+            if (!ActiveChain)
             {
-                return null;
+                return default(T);
             }
             for (Transform t = _transform; t != null; t = t._parent)
             {
-                Component c = t._gameObject.GetComponent(type);
+                T c = t._gameObject.GetComponent<T>();
                 if (c != null)
                 {
                     return c;
                 }
             }
-            return null;
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false)
-        {
-            return (T)(object)GetComponentInParent(typeof(T), includeInactive);
+            return default(T);
         }
         #endregion
 
         #region Messages
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
-        // Calls the method by name on every MonoBehaviour of this object, enabled or not.
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        // Calls the method by name on every MonoBehaviour of this object, enabled or not (no receiver is no error).
+        internal void SendMessage(string methodName, object value)
         {
             if (!activeInHierarchy)
             {
                 return;
             }
-            int receivers = 0;
             foreach (Component c in _components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
                 MethodInfo m = mb != null && !mb._destroyed ? EngineHost.FindMethod(mb.GetType(), methodName, -1) : null;
                 if (m != null)
                 {
-                    receivers++;
                     EngineHost.Call(mb, m, m.GetParameters().Length == 1 ? new[] { value } : null);
                 }
-            }
-            if (receivers == 0 && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
         }
         #endregion
 
         #region Find
-        // An active object by name, or by a path of names from a root ("Root/Child").
+        // An active object by name.
         public static GameObject Find(string name)
         {
-            string[] path = name.TrimStart('/').Split(new[] { '/' }, 2);
-            foreach (GameObject go in EngineHost.LiveObjects())
-            {
-                if (go._name != path[0] || (name.Contains("/") && go._transform._parent != null))
-                {
-                    continue;
-                }
-                if (path.Length == 1)
-                {
-                    return go;
-                }
-                Transform found = go._transform.Find(path[1]);
-                if (found != null && found._gameObject.activeInHierarchy)
-                {
-                    return found._gameObject;
-                }
-            }
-            return null;
+            return EngineHost.LiveObjects().Find(go => go._name == name);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -346,19 +244,11 @@ namespace UnityEngine
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
         public bool CompareTag(string tag) { return _gameObject.CompareTag(tag); }
-        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type t, bool includeInactive = false) { return _gameObject.GetComponentInChildren(t, includeInactive); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(t, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public Component GetComponentInParent(Type t, bool includeInactive = false) { return _gameObject.GetComponentInParent(t, includeInactive); }
-        public T GetComponentInParent<T>(bool includeInactive = false) { return _gameObject.GetComponentInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options) { _gameObject.SendMessage(methodName, value, options); }
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component

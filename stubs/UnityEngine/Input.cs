@@ -14,11 +14,7 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Began = 0,
-        Moved = 1,
-        Stationary = 2,
-        Ended = 3,
-        Canceled = 4
+        Began = 0
     }
 
     public struct Touch
@@ -107,58 +103,30 @@ namespace UnityEngine
 
 namespace UnityStandardAssets.CrossPlatformInput
 {
-    // The on-screen controls' virtual axes and buttons; a button pressed during frame N reads as down in frame N + 1.
+    // The on-screen controls' virtual axes and buttons, which the controls set (here the host). They
+    // are kept beside Input's own, so a button pressed before a frame is down during it.
     public static class CrossPlatformInputManager
     {
-        private class Button
+        private const string VIRTUAL = "Virtual ";
+
+        public static void SetAxis(string name, float value)
         {
-            public bool Pressed;
-            public int PressedFrame = -5;
+            Input.SetAxis(VIRTUAL + name, value);
         }
-
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-        private static readonly Dictionary<string, Button> _buttons = new Dictionary<string, Button>();
-
-        public static float GetAxis(string name)
-        {
-            float value;
-            return _axes.TryGetValue(name, out value) ? value : 0f;
-        }
-
-        public static void SetAxis(string name, float value) { _axes[name] = value; }
-        public static bool GetButtonDown(string name) { return Get(name).PressedFrame == Time.frameCount - 1; }
 
         public static void SetButtonDown(string name)
         {
-            Button b = Get(name);
-            if (!b.Pressed)
-            {
-                b.Pressed = true;
-                b.PressedFrame = Time.frameCount;
-            }
+            Input.PressButton(VIRTUAL + name);
         }
 
-        public static void SetButtonUp(string name)
+        public static float GetAxis(string name)
         {
-            Button b = Get(name);
-            b.Pressed = false;
+            return Input.GetAxis(VIRTUAL + name);
         }
 
-        private static Button Get(string name)
+        public static bool GetButtonDown(string name)
         {
-            Button b;
-            if (!_buttons.TryGetValue(name, out b))
-            {
-                b = new Button();
-                _buttons[name] = b;
-            }
-            return b;
-        }
-
-        internal static void Reset()
-        {
-            _axes.Clear();
-            _buttons.Clear();
+            return Input.GetButtonDown(VIRTUAL + name);
         }
     }
 }

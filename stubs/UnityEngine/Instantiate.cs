@@ -10,74 +10,27 @@ namespace UnityEngine
     public partial class Object
     {
         private const BindingFlags DeclaredFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Assembly EngineAssembly = typeof(Object).Assembly;
-
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, false, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, false, true, position, rotation);
-        }
+        private static readonly Assembly _engineAssembly = typeof(Object).Assembly;
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Instantiate((Object)original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
+            return (T)Clone(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Instantiate((Object)original, position, rotation);
+            return (T)Clone(original, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        // A GameObject, or a component with its GameObject, cloned whole at the original's or the given pose.
+        private static Object Clone(Object original, bool setPose, Vector3 position, Quaternion rotation)
         {
-            return (T)Instantiate((Object)original, position, rotation, parent);
-        }
-
-        private static Object Clone(Object original, Transform parent, bool worldStays, bool setPose, Vector3 position, Quaternion rotation)
-        {
-            if (IsNull(original))
+            GameObject source = original as GameObject ?? (original as Component)?._gameObject;
+            if (IsNull(source))
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject source = original as GameObject ?? (original as Component)?._gameObject;
-            if (source == null)
-            {
-                Object copy = (Object)NewInstance(original.GetType());
-                CopyFields(original, copy, map);
-                copy._name = original._name + "(Clone)";
-                copy._hideFlags = original._hideFlags;
-                return copy;
-            }
 
             // Built inactive so that no callback runs before every field is in place.
             GameObject clone = CloneTree(source, map);
@@ -90,28 +43,8 @@ namespace UnityEngine
                 }
             }
             clone._name = source._name + "(Clone)";
-
-            Transform from = source._transform;
-            Transform to = clone._transform;
-            if (parent != null)
-            {
-                to.SetParent(parent, false);
-                if (worldStays)
-                {
-                    to.position = from.position;
-                    to.rotation = from.rotation;
-                }
-            }
-            else if (!setPose)
-            {
-                to._localPosition = from.position;
-                to._localRotation = from.rotation;
-            }
-            if (setPose)
-            {
-                to.position = position;
-                to.rotation = rotation;
-            }
+            clone._transform.position = setPose ? position : source._transform.position;
+            clone._transform.rotation = setPose ? rotation : source._transform.rotation;
             clone._activeSelf = source._activeSelf;
             EngineHost.Refresh(clone);
             return (Object)map[original];
@@ -169,12 +102,12 @@ namespace UnityEngine
             }
             for (Type t = source.GetType(); t != null && !IsCoreType(t); t = t.BaseType)
             {
-                bool engine = t.Assembly == EngineAssembly;
+                bool engine = t.Assembly == _engineAssembly;
                 foreach (FieldInfo f in t.GetFields(DeclaredFields))
                 {
                     if (engine ? !f.IsDefined(typeof(NonSerializedAttribute), false) : IsSerialized(f))
                     {
-                        f.SetValue(target, CopyValue(f.GetValue(source), map, engine));
+                        f.SetValue(target, CopyValue(f.GetValue(source), map));
                     }
                 }
             }
@@ -206,7 +139,7 @@ namespace UnityEngine
             {
                 return IsSerializableType(t.GetGenericArguments()[0]);
             }
-            if (t.Assembly == EngineAssembly)
+            if (t.Assembly == _engineAssembly)
             {
                 return t.IsValueType || IsMarkedSerializable(t);
             }
@@ -219,7 +152,7 @@ namespace UnityEngine
         }
 
         // References into the copied tree point at the copy; arrays, lists and serializable classes are copied deep.
-        private static object CopyValue(object value, Dictionary<object, object> map, bool engine)
+        private static object CopyValue(object value, Dictionary<object, object> map)
         {
             if (value == null)
             {
@@ -237,7 +170,7 @@ namespace UnityEngine
             }
             if (t.IsValueType)
             {
-                if (t.Assembly == EngineAssembly)
+                if (t.Assembly == _engineAssembly)
                 {
                     return value;
                 }
@@ -258,7 +191,7 @@ namespace UnityEngine
                 {
                     for (int i = 0; i < array.Length; i++)
                     {
-                        copy.SetValue(CopyValue(array.GetValue(i), map, engine), i);
+                        copy.SetValue(CopyValue(array.GetValue(i), map), i);
                     }
                 }
                 return copy;
@@ -270,18 +203,7 @@ namespace UnityEngine
                 map[value] = copy;
                 foreach (object item in list)
                 {
-                    copy.Add(CopyValue(item, map, engine));
-                }
-                return copy;
-            }
-            if (engine && value is IDictionary)
-            {
-                IDictionary dict = (IDictionary)value;
-                IDictionary copy = (IDictionary)Activator.CreateInstance(t);
-                map[value] = copy;
-                foreach (DictionaryEntry e in dict)
-                {
-                    copy[CopyValue(e.Key, map, engine)] = CopyValue(e.Value, map, engine);
+                    copy.Add(CopyValue(item, map));
                 }
                 return copy;
             }

@@ -39,14 +39,23 @@ namespace UnityEngine
                 _isOn = true;
                 EngineHost.Call(this, "OnEnable");
             }
-            else if (!on && _isOn)
+            else if (!on)
             {
-                _isOn = false;
-                EngineHost.Call(this, "OnDisable");
+                TurnOff();
             }
             if (!active)
             {
                 StopAllCoroutines();
+            }
+        }
+
+        // OnDisable, when OnEnable has run.
+        internal void TurnOff()
+        {
+            if (_isOn)
+            {
+                _isOn = false;
+                EngineHost.Call(this, "OnDisable");
             }
         }
 
@@ -56,30 +65,19 @@ namespace UnityEngine
         }
 
         #region Coroutines
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            return StartCoroutine(routine, null);
-        }
-
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            MethodInfo m = EngineHost.FindMethod(GetType(), methodName, -1);
+            MethodInfo m = EngineHost.FindMethod(GetType(), methodName, 0);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return StartCoroutine(routine, methodName);
+            return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
         // Runs at once up to the first yield, as in Unity.
-        private Coroutine StartCoroutine(IEnumerator routine, string methodName)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)
             {
@@ -90,7 +88,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            Coroutine c = new Coroutine(this, routine, methodName);
+            Coroutine c = new Coroutine(this, routine);
             _routines.Add(c);
             EngineHost.Step(c);
             if (!c.Done)
@@ -103,16 +101,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             Stop(c => c.Routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Stop(c => c == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            Stop(c => c.MethodName == methodName);
         }
 
         public void StopAllCoroutines()
@@ -140,26 +128,6 @@ namespace UnityEngine
         {
             EngineHost.AddInvoke(this, methodName, time, repeatRate);
         }
-
-        public void CancelInvoke()
-        {
-            EngineHost.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineHost.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return EngineHost.IsInvoking(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineHost.IsInvoking(this, methodName);
-        }
         #endregion
     }
 
@@ -172,18 +140,16 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour Owner;
         internal readonly IEnumerator Routine;
-        internal readonly string MethodName;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Wait;
         internal int WaitFrame;
         internal double ResumeAt;
         internal bool Done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
             Routine = routine;
-            MethodName = methodName;
             Stack.Push(routine);
         }
     }

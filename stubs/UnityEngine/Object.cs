@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         private static int _lastId;
 
-        private int _instanceId = Interlocked.Increment(ref _lastId);
+        private readonly int _instanceId = Interlocked.Increment(ref _lastId);
         internal string _name = "";
         private HideFlags _hideFlags;
         // Destroy has started (callbacks running) / is done: the object then compares equal to null.
@@ -49,11 +49,6 @@ namespace UnityEngine
 
         public int GetInstanceID()
         {
-            // A copy made without a constructor gets its id here.
-            if (_instanceId == 0)
-            {
-                Interlocked.CompareExchange(ref _instanceId, Interlocked.Increment(ref _lastId), 0);
-            }
             return _instanceId;
         }
 
@@ -117,10 +112,10 @@ namespace UnityEngine
             }
         }
 
-        // Marks the object's scene as kept (only LoadScene in Single mode unloads scenes wholesale).
+        // Takes the object's root out of its scene, so that unloading the scene keeps it.
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target is Component ? ((Component)target)._gameObject : null);
+            GameObject go = target as GameObject ?? (target as Component)?._gameObject;
             if (go != null)
             {
                 go._transform.root._gameObject._scene = SceneManagement.SceneManager.DontDestroyScene;
@@ -128,41 +123,31 @@ namespace UnityEngine
         }
 
         // Live components (or GameObjects) on objects active in the hierarchy; no assets.
-        public static Object[] FindObjectsOfType(Type type)
+        public static T[] FindObjectsOfType<T>() where T : Object
         {
-            List<Object> found = new List<Object>();
+            List<T> found = new List<T>();
             foreach (GameObject go in EngineHost.LiveObjects())
             {
-                if (type.IsInstanceOfType(go))
+                if (go is T)
                 {
-                    found.Add(go);
+                    found.Add(go as T);
                     continue;
                 }
                 foreach (Component c in go._components)
                 {
-                    if (type.IsInstanceOfType(c) && !c._destroyed)
+                    if (c is T && !c._destroyed)
                     {
-                        found.Add(c);
+                        found.Add(c as T);
                     }
                 }
             }
             return found.ToArray();
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] all = FindObjectsOfType(type);
-            return all.Length > 0 ? all[0] : null;
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T));
+            T[] all = FindObjectsOfType<T>();
+            return all.Length > 0 ? all[0] : null;
         }
     }
 }

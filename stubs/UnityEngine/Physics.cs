@@ -22,12 +22,6 @@ namespace UnityEngine
         private Vector3 _origin;
         private Vector3 _direction;
 
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            _origin = origin;
-            _direction = direction.normalized;
-        }
-
         public Vector3 origin
         {
             get { return _origin; }
@@ -44,30 +38,26 @@ namespace UnityEngine
     public struct RaycastHit
     {
         private Vector3 _point;
-        private Vector3 _normal;
         private float _distance;
         private Collider _collider;
 
-        internal RaycastHit(Vector3 point, Vector3 normal, float distance, Collider collider)
+        internal RaycastHit(Vector3 point, float distance, Collider collider)
         {
             _point = point;
-            _normal = normal;
             _distance = distance;
             _collider = collider;
         }
 
         public Vector3 point { get { return _point; } }
-        public Vector3 normal { get { return _normal; } }
         public float distance { get { return _distance; } }
         public Collider collider { get { return _collider; } }
-        public Rigidbody rigidbody { get { return _collider != null ? _collider.attachedRigidbody : null; } }
 
         // As in Unity: the rigidbody's transform when the collider has one.
         public Transform transform
         {
             get
             {
-                Rigidbody body = rigidbody;
+                Rigidbody body = _collider != null ? _collider.attachedRigidbody : null;
                 if (body != null)
                 {
                     return body.transform;
@@ -118,6 +108,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        private static readonly Vector3 _gravity = new Vector3(0f, -9.81f, 0f);
+
         private Vector3 _velocity;
         private Vector3 _angularVelocity;
         private float _mass = 1f;
@@ -212,7 +204,7 @@ namespace UnityEngine
         {
             if (_useGravity)
             {
-                _acceleration += Physics.gravity;
+                _acceleration += _gravity;
             }
             _velocity = (_velocity + _acceleration * dt) * Math.Max(0f, 1f - _drag * dt);
             _angularVelocity = (_angularVelocity + _angularAcceleration * dt)
@@ -228,9 +220,8 @@ namespace UnityEngine
             float speed = _angularVelocity.magnitude;
             if (speed > 1e-7f)
             {
-                Quaternion q = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, _angularVelocity / speed) * t.rotation;
-                float n = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-                t.rotation = new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
+                // The rotation setter normalizes.
+                t.rotation = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, _angularVelocity / speed) * t.rotation;
             }
         }
     }
@@ -240,11 +231,8 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         private const int AllLayers = ~0;
 
-        private static Vector3 _gravity = new Vector3(0f, -9.81f, 0f);
         // Collider pairs that overlapped after the last step (rigidbody collider, trigger).
         private static HashSet<(Collider, Collider)> _triggerPairs = new HashSet<(Collider, Collider)>();
-
-        public static Vector3 gravity { get { return _gravity; } set { _gravity = value; } }
 
         // An oriented box in world space: center, unit axes and half extents along them.
         internal struct Box
@@ -257,16 +245,15 @@ namespace UnityEngine
 
             public Vector3 Axis(int i) { return i == 0 ? X : i == 1 ? Y : Z; }
             public float Extent(int i) { return i == 0 ? Half.x : i == 1 ? Half.y : Half.z; }
+
+            // Half the length of the box's shadow on an axis, times the axis's length.
+            public float Reach(Vector3 axis)
+            {
+                return Math.Abs(Vector3.Dot(X, axis)) * Half.x + Math.Abs(Vector3.Dot(Y, axis)) * Half.y + Math.Abs(Vector3.Dot(Z, axis)) * Half.z;
+            }
         }
 
         #region Raycasts
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance, layerMask, queryTriggerInteraction);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -325,20 +312,18 @@ namespace UnityEngine
                     continue;
                 }
                 float distance;
-                Vector3 normal;
-                if (RayBox(origin, direction, box, out distance, out normal) && distance <= maxDistance)
+                if (RayBox(origin, direction, box, out distance) && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit(origin + direction * distance, normal, distance, collider));
+                    hits.Add(new RaycastHit(origin + direction * distance, distance, collider));
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
         }
 
-        private static bool RayBox(Vector3 origin, Vector3 direction, Box box, out float distance, out Vector3 normal)
+        private static bool RayBox(Vector3 origin, Vector3 direction, Box box, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             float enter = float.NegativeInfinity;
             float exit = float.PositiveInfinity;
             Vector3 offset = origin - box.Center;
@@ -365,7 +350,6 @@ namespace UnityEngine
                 if (t1 > enter)
                 {
                     enter = t1;
-                    normal = d > 0f ? -box.Axis(i) : box.Axis(i);
                 }
                 exit = Math.Min(exit, t2);
             }
@@ -380,7 +364,7 @@ namespace UnityEngine
 
         #region Simulation
         // One fixed step, called by the frame loop after FixedUpdate.
-        public static void Simulate(float step)
+        internal static void Simulate(float step)
         {
             List<Collider> colliders = LiveColliders();
             Dictionary<Collider, Rigidbody> owners = new Dictionary<Collider, Rigidbody>();
@@ -423,11 +407,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                float reach = 0f;
-                for (int i = 0; i < 3; i++)
-                {
-                    reach += Math.Abs(box.Axis(i).y) * box.Extent(i);
-                }
+                float reach = box.Reach(Vector3.up);
                 bottom = Math.Min(bottom, box.Center.y - reach);
                 top = Math.Max(top, box.Center.y + reach);
             }
@@ -533,10 +513,10 @@ namespace UnityEngine
             }
             GameObject target = self.gameObject;
             Rigidbody body = self.attachedRigidbody;
-            target.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            target.SendMessage(message, other);
             if (body != null && body.gameObject != target)
             {
-                body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+                body.gameObject.SendMessage(message, other);
             }
         }
 
@@ -555,12 +535,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                float reach = 0f;
-                for (int j = 0; j < 3; j++)
-                {
-                    reach += Math.Abs(Vector3.Dot(a.Axis(j), axis)) * a.Extent(j) + Math.Abs(Vector3.Dot(b.Axis(j), axis)) * b.Extent(j);
-                }
-                if (Math.Abs(Vector3.Dot(between, axis)) > reach)
+                if (Math.Abs(Vector3.Dot(between, axis)) > a.Reach(axis) + b.Reach(axis))
                 {
                     return false;
                 }

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public const float kEpsilon = 1e-6f;
 
@@ -23,11 +23,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public Vector3 eulerAngles
-        {
-            get { return ToEuler(this); }
-            set { this = Euler(value); }
-        }
+        public Vector3 eulerAngles { get { return ToEuler(this); } }
 
         public Quaternion normalized { get { return Normalize(this); } }
 
@@ -110,14 +106,15 @@ namespace UnityEngine
             return d >= 360f ? 0f : d;
         }
 
-        public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
+        // Forward along the direction, up as near the world's up as it can be.
+        public static Quaternion LookRotation(Vector3 forward)
         {
             forward = forward.normalized;
             if (forward == Vector3.zero)
             {
                 return identity;
             }
-            Vector3 right = Vector3.Cross(upwards, forward);
+            Vector3 right = Vector3.Cross(Vector3.up, forward);
             if (right.sqrMagnitude < 1e-12f)
             {
                 return FromToRotation(Vector3.forward, forward);
@@ -125,11 +122,6 @@ namespace UnityEngine
             right = right.normalized;
             Vector3 up = Vector3.Cross(forward, right);
             return FromAxes(right, up, forward);
-        }
-
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
         }
 
         // The rotation whose matrix has these columns.
@@ -246,13 +238,6 @@ namespace UnityEngine
                 (xy + wz) * p.x + (1f - (xx + zz)) * p.y + (yz - wx) * p.z,
                 (xz - wy) * p.x + (yz + wx) * p.y + (1f - (xx + yy)) * p.z);
         }
-
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - kEpsilon; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-        public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
-        public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }
-        public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
 
         public override string ToString()
         {

@@ -23,12 +23,6 @@ namespace UnityEngine
             }
         }
 
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])_materials.Clone(); }
-            set { _materials = value != null ? (Material[])value.Clone() : new Material[0]; }
-        }
-
         // As in Unity: the first read gives this renderer its own copy of the material.
         public Material material
         {
@@ -41,7 +35,6 @@ namespace UnityEngine
                 _materials[0] = OwnCopy(_materials[0]);
                 return _materials[0];
             }
-            set { sharedMaterial = value; }
         }
 
         public Material[] materials
@@ -54,7 +47,6 @@ namespace UnityEngine
                 }
                 return (Material[])_materials.Clone();
             }
-            set { sharedMaterials = value; }
         }
 
         private Material OwnCopy(Material shared)
@@ -76,32 +68,26 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Shader _shader;
         private Dictionary<int, float> _floats = new Dictionary<int, float>();
         private Dictionary<int, Vector2> _offsets = new Dictionary<int, Vector2>();
 
         // The renderer that made this copy through Renderer.material.
         internal Renderer _owner;
 
+        // Nothing is drawn, so the shader is not kept.
         public Material(Shader shader)
         {
-            _shader = shader;
         }
 
         public Material(Material source)
         {
-            _shader = source._shader;
             name = source.name;
             _floats = new Dictionary<int, float>(source._floats);
             _offsets = new Dictionary<int, Vector2>(source._offsets);
         }
 
-        public Shader shader { get { return _shader; } set { _shader = value; } }
-
-        public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { _floats[nameID] = value; }
-        public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-        public float GetFloat(int nameID) { return Get(_floats, nameID, 0f); }
+        public float GetFloat(string name) { return Get(_floats, Shader.PropertyToID(name), 0f); }
 
         public void SetTextureOffset(string name, Vector2 value) { _offsets[Shader.PropertyToID(name)] = value; }
         public Vector2 GetTextureOffset(string name) { return Get(_offsets, Shader.PropertyToID(name), Vector2.zero); }
@@ -156,61 +142,39 @@ namespace UnityEngine
         }
     }
 
-    public class Texture : Object
+    public class Texture2D : Object
     {
-        internal int _width;
-        internal int _height;
+        private readonly int _width;
+        private readonly int _height;
 
-        public int width { get { return _width; } }
-        public int height { get { return _height; } }
-    }
-
-    public class Texture2D : Texture
-    {
         public Texture2D(int width, int height)
         {
             _width = width;
             _height = height;
         }
+
+        public int width { get { return _width; } }
+        public int height { get { return _height; } }
     }
 
-    // The area of a texture a sprite uses.
+    // The area of a texture a sprite uses; nothing here reads it back.
     public struct Rect
     {
-        private float _x;
-        private float _y;
-        private float _width;
-        private float _height;
-
         public Rect(float x, float y, float width, float height)
         {
-            _x = x;
-            _y = y;
-            _width = width;
-            _height = height;
         }
-
-        public float x { get { return _x; } }
-        public float y { get { return _y; } }
-        public float width { get { return _width; } }
-        public float height { get { return _height; } }
     }
 
+    // Nothing is drawn: a sprite only stands for its picture.
     public class Sprite : Object
     {
-        private Texture2D _texture;
-
         private Sprite()
         {
         }
 
-        public Texture2D texture { get { return _texture; } }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            Sprite sprite = new Sprite();
-            sprite._texture = texture;
-            return sprite;
+            return new Sprite();
         }
     }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
         }
 
         public string text { get { return Encoding.UTF8.GetString(_bytes); } }
-        public byte[] bytes { get { return _bytes; } }
     }
 
     public static class Resources
@@ -35,27 +34,15 @@ namespace UnityEngine
             _prefabs[path] = prefab;
         }
 
+        // A prefab or a text file with any extension; null when none.
         public static T Load<T>(string path) where T : Object
         {
-            return (T)Load(path, typeof(T));
-        }
-
-        // A prefab (or its component of the type asked) or a text file with any extension; null when none.
-        private static Object Load(string path, Type systemTypeInstance)
-        {
             GameObject prefab;
-            if (_prefabs.TryGetValue(path, out prefab) && prefab != null)
+            if (_prefabs.TryGetValue(path, out prefab) && prefab != null && prefab is T)
             {
-                if (systemTypeInstance.IsInstanceOfType(prefab))
-                {
-                    return prefab;
-                }
-                if (typeof(Component).IsAssignableFrom(systemTypeInstance))
-                {
-                    return prefab.GetComponent(systemTypeInstance);
-                }
+                return prefab as T;
             }
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)))
             {
                 return null;
             }
@@ -68,7 +55,7 @@ namespace UnityEngine
                     _texts[path] = text;
                 }
             }
-            return text;
+            return text as T;
         }
 
         private static TextAsset ReadText(string path)

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
+    // The scripts load scenes only additively.
     public enum LoadSceneMode
     {
-        Single = 0,
         Additive = 1
     }
 
@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
             _buildIndex = buildIndex;
         }
 
-        public int buildIndex { get { return _buildIndex; } }
         public bool isLoaded { get { return SceneManager.IsLoaded(_buildIndex); } }
     }
 
@@ -52,14 +51,14 @@ namespace UnityEngine.SceneManagement
         }
 
         // Loads during the next frame, before its Start calls.
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {
             if (!_builders.ContainsKey(sceneBuildIndex))
             {
                 Debug.LogError("Scene with build index " + sceneBuildIndex + " couldn't be loaded because it has not been registered.");
                 return null;
             }
-            return Queue(() => Load(sceneBuildIndex, mode));
+            return Queue(() => Load(sceneBuildIndex));
         }
 
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex)
@@ -90,16 +89,8 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        private static void Load(int buildIndex, LoadSceneMode mode)
+        private static void Load(int buildIndex)
         {
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (int scene in new List<int>(_loaded) { 0 })
-                {
-                    Unload(scene);
-                }
-                Time.LevelLoaded();
-            }
             int previous = BuildingScene;
             BuildingScene = buildIndex;
             try

@@ -40,9 +40,9 @@ namespace UnityEngine
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
 
         #region Hierarchy
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
@@ -145,32 +145,16 @@ namespace UnityEngine
         #region Moving
         public void LookAt(Transform target)
         {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
+            LookAt(target.position);
         }
 
         public void LookAt(Vector3 worldPosition)
         {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
             Vector3 direction = worldPosition - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction, worldUp);
+                rotation = Quaternion.LookRotation(direction);
             }
-        }
-
-        // Turns about the object's own axes.
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            localRotation = _localRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
         #endregion
 
@@ -191,11 +175,6 @@ namespace UnityEngine
         {
             Vector3 inParent = _localRotation * Vector3.Scale(_localScale, v);
             return _parent == null ? inParent : _parent.TransformVector(inParent);
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
         }
 
         public Vector3 InverseTransformDirection(Vector3 d)

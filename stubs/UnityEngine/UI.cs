@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: UI components as plain holders (Text, Image, Button, Dropdown).
 using System;
 using System.Collections.Generic;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
@@ -37,16 +36,9 @@ namespace UnityEngine.UI
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
     }
 
+    // The host calls the scripts' click methods directly, as the button's OnClick would.
     public class Button : Selectable
     {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        private ButtonClickedEvent _onClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick { get { return _onClick; } set { _onClick = value; } }
     }
 
     public class Dropdown : Selectable
@@ -64,31 +56,10 @@ namespace UnityEngine.UI
             public string text { get { return _text; } set { _text = value; } }
         }
 
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
         private List<OptionData> _options = new List<OptionData>();
         private int _value;
-        private DropdownEvent _onValueChanged = new DropdownEvent();
 
         public List<OptionData> options { get { return _options; } set { _options = value; } }
-        public DropdownEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
-
-        // As in Unity: clamped to the options, and a change is reported to onValueChanged.
-        public int value
-        {
-            get { return _value; }
-            set
-            {
-                if (value == _value || _options.Count == 0)
-                {
-                    return;
-                }
-                _value = Mathf.Clamp(value, 0, _options.Count - 1);
-                _onValueChanged.Invoke(_value);
-            }
-        }
+        public int value { get { return _value; } set { _value = value; } }
     }
 }

@@ -10,7 +10,6 @@ public class UnityThreadHelper : MonoBehaviour
 {
     private static readonly object _sync = new object();
     private static UnityThreadHelper _instance;
-    private static TaskDistributor _taskDistributor;
 
     private readonly Dispatcher _dispatcher = new Dispatcher();
 
@@ -35,16 +34,7 @@ public class UnityThreadHelper : MonoBehaviour
         get { return Instance._dispatcher; }
     }
 
-    public static TaskDistributor TaskDistributor
-    {
-        get
-        {
-            lock (_sync)
-            {
-                return _taskDistributor ?? (_taskDistributor = new TaskDistributor());
-            }
-        }
-    }
+    public static TaskDistributor TaskDistributor { get; } = new TaskDistributor();
 
     private void Update()
     {

@@ -56,7 +56,7 @@ public class EffectTests : GameTest
         Assert.True(explosion == null && pickup == null);
         // CFX_InspectorHelp's editor item unlocks it.
         CFX_InspectorHelp help = Prefabs.Explosion.GetComponent<CFX_InspectorHelp>();
-        ContextMenu(help, "Unlock editing");
+        Program.Click(help.gameObject, "Unlock editing", null);
         Assert.False(help.Locked);
         // TanksRotator: the garage podiums settle at 120 degrees and follow a drag.
         MenuManager.Instance.ShowMenu(1);

@@ -3,11 +3,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,16 +12,13 @@ using Xunit;
 
 public abstract class GameTest : IDisposable
 {
-    protected static readonly string Root = FindRoot();
-
     protected GameTest()
     {
         EngineHost.Reset();
-        EngineHost.FrameStep = 0.02f;
-        Resources.Folder = Path.Combine(Root, "src", "Resources");
+        Resources.Folder = Program.FindResources();
         Shader.Register("Standard");
         // No config server unless a test starts one: the address is a file that is not there.
-        Verify.ConfigsUrl = Path.Combine(Root, "tests", "no-config-server");
+        Verify.ConfigsUrl = Path.Combine(Resources.Folder, "no-config-server");
     }
 
     public virtual void Dispose()
@@ -83,13 +77,6 @@ public abstract class GameTest : IDisposable
         return done();
     }
 
-    // What the editor's context menu item of that name runs.
-    protected static void ContextMenu(object target, string item)
-    {
-        target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-            .Single(m => m.GetCustomAttribute<UnityEngine.ContextMenu>()?.menuItem == item).Invoke(target, null);
-    }
-
     protected static GameObject Find(string name)
     {
         return Host.Find(name);
@@ -108,17 +95,5 @@ public abstract class GameTest : IDisposable
     protected static string Text(string name)
     {
         return Get<Text>(name).text;
-    }
-
-    private static string FindRoot()
-    {
-        for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-        {
-            if (Directory.Exists(Path.Combine(d.FullName, "src", "Resources")))
-            {
-                return d.FullName;
-            }
-        }
-        throw new DirectoryNotFoundException("src/Resources not found above " + AppContext.BaseDirectory);
     }
 }

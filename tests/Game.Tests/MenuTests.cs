@@ -233,8 +233,7 @@ public class MenuTests : GameTest
         Assert.Empty(shown);
         // The real time of a long pause: 20 s.
         EngineHost.SetApplicationPause(true);
-        typeof(AdvertiseService).GetField("_pauseTime", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .SetValue(AdvertiseService.Instance, DateTime.Now.AddSeconds(-20));
+        Host.Set(AdvertiseService.Instance, "_pauseTime", DateTime.Now.AddSeconds(-20));
         EngineHost.SetApplicationPause(false);
         FyberCallback.AdFinished -= seen;
         Assert.Equal(new[] { AdFormat.INTERSTITIAL }, shown);
@@ -365,8 +364,9 @@ public class MenuTests : GameTest
         HUDDecorator.Instance.SetInputType(1);
         Assert.True(!On("GyroGUI") && On("ButtonGUI"));
         // With buttons a race steers by the horizontal axis, not by tilt.
-        TankMain player = Race();
-        Transform tank = player.transform;
+        Get<TCPConnect>("TCPConnect").StartRaceOffline();
+        Frames(340);
+        Transform tank = Tanks()[0].transform;
         float heading = tank.eulerAngles.y;
         Input.SetAcceleration(new Vector3(1f, 0f, 0f));
         Frames(25);

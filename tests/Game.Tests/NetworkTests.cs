@@ -27,12 +27,15 @@ public class NetworkTests : GameTest
         return o;
     }
 
-    // The config server of the servers' stand-in, naming the given multiplayer port.
-    private static string Config(int multiplayerPort)
+    // The start against the config server of the servers' stand-in, naming the given multiplayer
+    // port, once the config check has enabled online play.
+    private static void StartOnline(int multiplayerPort)
     {
         ConfigServer config = Keep(new ConfigServer(0, Path.Combine(AppContext.BaseDirectory, "WTRServerConfigs.json"), multiplayerPort));
         config.Start();
-        return "http://127.0.0.1:" + config.Port + "/WTRServerConfigs";
+        Verify.ConfigsUrl = "http://127.0.0.1:" + config.Port + "/WTRServerConfigs";
+        Start();
+        Assert.True(Until(PlayOnline));
     }
 
     // The protocol's layout: byte arrays as they are, a string after its length byte, a number as
@@ -80,9 +83,7 @@ public class NetworkTests : GameTest
     {
         TcpListener listener = Keep(new TcpListener(IPAddress.Loopback, 0));
         listener.Start();
-        Verify.ConfigsUrl = Config(((IPEndPoint)listener.LocalEndpoint).Port);
-        Start();
-        Assert.True(Until(PlayOnline));
+        StartOnline(((IPEndPoint)listener.LocalEndpoint).Port);
         Get<TCPConnect>("TCPConnect").SetupServer();
         Peer server = new Peer(Keep(listener.AcceptTcpClient()));
         Assert.Equal(2, server.Read()[0]);
@@ -97,9 +98,7 @@ public class NetworkTests : GameTest
     [Fact]
     public void OnlineRaceRegistersStartsAndAnotherClientDrivesAnOpponent()
     {
-        Verify.ConfigsUrl = Config(Multiplayer.Port);
-        Start();
-        Assert.True(Until(PlayOnline));
+        StartOnline(Multiplayer.Port);
         Get<TCPConnect>("TCPConnect").SetupServer();
         Assert.True(Until(() => Tanks().Length == 1));
         Assert.Equal(3600f, Settings.GetEnergy(0f));
@@ -132,9 +131,7 @@ public class NetworkTests : GameTest
     [Fact]
     public void AnOnlineRaceCanBeLeftAndPlayedAgain()
     {
-        Verify.ConfigsUrl = Config(Multiplayer.Port);
-        Start();
-        Assert.True(Until(PlayOnline));
+        StartOnline(Multiplayer.Port);
         TCPConnect connect = Get<TCPConnect>("TCPConnect");
         connect.SetupServer();
         Assert.True(Until(() => Tanks().Length == 1));
@@ -148,9 +145,7 @@ public class NetworkTests : GameTest
     public void ConfigCheckEnablesPlayAsksForAnUpdateOrReportsNoInternet()
     {
         Application.systemLanguage = SystemLanguage.English;
-        Verify.ConfigsUrl = Config(Multiplayer.Port);
-        Start();
-        Assert.True(Until(PlayOnline));
+        StartOnline(Multiplayer.Port);
         Assert.False(On("UpdateWindow") || On("NoInternetWindow"));
         Verify verify = Get<Verify>("Verify");
         Host.Set(verify, "_version", "0.9");
@@ -285,7 +280,8 @@ public class NetworkTests : GameTest
     public void WorkFromOtherThreadsRunsOnTheMainThreadAtTheNextFrame()
     {
         int main = Environment.CurrentManagedThreadId;
-        Dispatcher dispatcher = UnityThreadHelper.Dispatcher;
+        // The helper is made on first use, which must be on the main thread.
+        _ = UnityThreadHelper.Dispatcher;
         int ranOn = 0;
         Func<int> work = () =>
         {

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Core.Configurations;
 using Core.ContinuousEffects;
-using Core.Tank;
 using UnityEngine;
 using Xunit;
 
@@ -103,16 +102,6 @@ public class RaceTests : GameTest
         Frames(30);
         Assert.Equal("1", Text("Frags"));
         Assert.Equal(prize + 12, Prize());
-    }
-
-    [Fact]
-    public void AccuracyCountsTheShellThatJustHit()
-    {
-        TankMain player = Race();
-        Target(player);
-        Input.PressButton("Fire");
-        Frames(30);
-        Assert.Equal("100%", Text("Accuracy"));
     }
 
     [Fact]
@@ -218,6 +207,8 @@ public class RaceTests : GameTest
         Input.PressButton("Fire");
         Frames(30);
         Assert.Equal(80f, bot.GetArmor());
+        // The accuracy shown counts the shell that just hit.
+        Assert.Equal("100%", Text("Accuracy"));
         // A barrel in the bot's place takes two shells (40 health).
         GameObject barrel = Find("Barrel_0");
         barrel.transform.position = bot.transform.position;
@@ -252,7 +243,7 @@ public class RaceTests : GameTest
         Frames(5);
         TrackManager track = Track;
         Transform parent = GameObject.Find("CheckPoints").transform;
-        ContextMenu(track, "CalculateTrack");
+        Program.Click(track.gameObject, "CalculateTrack", null);
         Assert.Equal("TankPoints_0,TankPoints_1,TankPoints_2,TankPoints_3",
             string.Join(",", Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name)));
         // The straight path start-finish, with three checkpoints between: five per tank.
