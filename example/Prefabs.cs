@@ -72,8 +72,8 @@ public static class Prefabs
             Renderer(Go("Track_R", r, 1.1f, 0.4f, 0f), "Track"), Renderer(Go("Track_L", r, -1.1f, 0.4f, 0f), "Track")
         };
         Go("PlantPoint", r, 0f, 0.5f, -3.5f);
-        GameObject aim = Go("Aim", r, 0f, 3f, 0f);
-        Add<AimLookAt>(aim, "_aimMarker", Off(Go("AimMarker", aim.transform)), "_lockMarker", Off(Go("LockMarker", aim.transform)));
+        GameObject aim = Go("Aim", r);
+        Add<AimLookAt>(aim, "_aimMarker", Off(Go("AimMarker", aim.transform, 0f, 3f, 0f)), "_lockMarker", Off(Go("LockMarker", aim.transform, 0f, 3f, 0f)));
         Rigidbody rb = t.AddComponent<Rigidbody>();
         rb.mass = 100f;
         Set(rb, "_drag", 1f, "_angularDrag", 5f);

@@ -69,8 +69,8 @@ public static class Tracks
         }
         Bonus<Healer>("Healer_0", r, 0.7f, Lane[0]);
         Bonus<Healer>("Healer_1", r, 0.7f, Lane[1]);
-        Bonus<Puddle>("Puddle_2", r, 0.7f, Lane[2], "_speedMove", -20000f, "_speedMoveMax", -3f);
-        Bonus<Puddle>("Puddle_3", r, 0.7f, Lane[3], "_speedMove", -20000f, "_speedMoveMax", -3f);
+        Bonus<Puddle>("Puddle_2", r, 0.7f, Lane[2], "_speedRot", 40000f, "_speedRotMax", 1.5f);
+        Bonus<Puddle>("Puddle_3", r, 0.7f, Lane[3], "_speedRot", 40000f, "_speedRotMax", 1.5f);
         // Barrels beside the loop, that shells destroy.
         for (int i = 0; i < 2; i++)
         {

@@ -311,7 +311,7 @@ namespace UnityEngine
             _timers.Add(new Timer { Owner = owner, Method = method, At = Time.timeAsDouble + time, Rate = rate });
         }
 
-        // Due calls run while the object is active; a repeating one is due again rate seconds later.
+        // Due calls run whether or not the object is active, as in Unity; a repeating one is due again rate seconds later.
         private static void RunTimers()
         {
             foreach (Timer t in _timers.ToArray())
@@ -321,7 +321,7 @@ namespace UnityEngine
                     t.Done = true;
                     continue;
                 }
-                if (Time.timeAsDouble < t.At - 1e-6 || !t.Owner._gameObject.activeInHierarchy)
+                if (Time.timeAsDouble < t.At - 1e-6)
                 {
                     continue;
                 }

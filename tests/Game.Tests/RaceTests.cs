@@ -156,10 +156,27 @@ public class RaceTests : GameTest
         player.Damage(50f);
         Carry(player, Find("Healer_0").transform.position);
         Assert.Equal(70f, player.GetArmor());
+        // A pickup taken comes back after its reborn time and can be taken again.
+        Assert.False(On("Healer_0"));
+        Carry(player, Away, 251);
+        float before = player.GetArmor();
+        Carry(player, Find("Healer_0").transform.position);
+        Assert.Equal(before + 20f, player.GetArmor());
+        // A puddle turns the tank faster for its second, then it turns as before.
+        Func<float> turned = () =>
+        {
+            float heading = player.transform.eulerAngles.y;
+            Input.SetAcceleration(new Vector3(1f, 0f, 0f));
+            Frames(25);
+            Input.SetAcceleration(Vector3.zero);
+            player.GetRigidBody().angularVelocity = Vector3.zero;
+            return (player.transform.eulerAngles.y - heading + 360f) % 360f;
+        };
         Carry(player, Find("Puddle_2").transform.position);
-        Assert.Equal(-20000f, variables.AddSpeedMove);
+        float inPuddle = turned();
         Frames(60);
-        Assert.Equal(0f, variables.AddSpeedMove);
+        Carry(player, Away);
+        Assert.True(inPuddle > turned() + 5f);
         Transform line = Find("SpeedLine_1").transform;
         Carry(player, line.position + line.forward * 1.5f);
         Assert.Equal(50000f, variables.AddSpeedMove);
@@ -190,6 +207,7 @@ public class RaceTests : GameTest
         Assert.Same(bot.GetAim(), Track.GetFirstTank());
         player.GetRigidBody().isKinematic = true;
         Carry(player, Away);
+        bot.Health(100f);
         player.SetPowerUp(PUType.Rocket_NumberOne);
         Frames(15);
         Assert.True(bot.GetAim().transform.Find("AimMarker").gameObject.activeSelf);
@@ -197,6 +215,9 @@ public class RaceTests : GameTest
         Frames(2);
         Assert.True(bot.GetAim().transform.Find("LockMarker").gameObject.activeSelf);
         Assert.Equal(1, Fired());
+        armor = bot.GetArmor();
+        // It climbs, dives at the tank and hits it.
+        Assert.True(Enumerable.Range(0, 300).Any(i => { Frames(1); return bot.GetArmor() < armor; }));
     }
 
     [Fact]
