@@ -127,7 +127,6 @@ public static class MainScene
             Add<TankInfoButton>(Ui("TankInfo" + i, g), "_tankID", i, "_category", "TankInfo" + i, "_showOneTime", true,
                 "_bodyKey", "Tooltip.TankLocked", "_completeEvent", select);
         }
-        AdButton("AdUpgrade", g);
 
         // Podium: one tank shown at a time, its stat rows and price.
         Transform p = podium.transform;
@@ -143,6 +142,7 @@ public static class MainScene
             "_rotationSpeed", 5f, "_rotationSens", 10f, "_stats", podiumStats, "_tankCostText", Txt("PodiumTankCost", p),
             "_startRaceWindow", Ui("PodiumStart", p), "_startRaceForWatchWindow", Ui("PodiumStartForWatch", p),
             "_startRaceAfterWatchingBtn", Ui("PodiumAfterWatch", p));
+        AdButton("AdUpgrade", p);
 
         // Shop: one view per coin pack of the store's list, and coins for an ad.
         foreach (UM_InAppProduct product in UM_InAppPurchaseManager.InAppProducts)

@@ -211,6 +211,7 @@ public class GarageManager : MonoBehaviour
                 if (_oldStatMain != null)
                 {
                     _oldStatMain.SetFlash(false, actualTank);
+                    _oldStatMain = null;
                 }
             }
             return;
@@ -230,6 +231,7 @@ public class GarageManager : MonoBehaviour
             if (_oldStatMain != null)
             {
                 _oldStatMain.SetFlash(false, actualTank);
+                _oldStatMain = null;
             }
         }
 

@@ -67,6 +67,7 @@ public class Verify : SingletonMonoBehaviour<Verify> {
 
             if (PrimaryMultiplayerServer.Version == _version)
             {
+                TCPConnect.Instance.SetVerify(false);
                 for (int i = 0; i < _nextButtons.Length; i++)
                 {
                     _nextButtons[i].interactable = true;

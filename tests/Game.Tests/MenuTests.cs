@@ -72,6 +72,10 @@ public class MenuTests : GameTest
         garage.ClearAll();
         Assert.Equal(0, stats.GetValue(0, StatType.Speed));
         Assert.False(stats.GetActive(1));
+        // A tank not owned flashes nothing, and the ad upgrade then upgrades nothing.
+        garage.ChangeTank(1);
+        garage.AddValueSome();
+        Assert.Equal(0, StatTypes.Sum(t => stats.GetValueAdd(1, t)));
     }
 
     [Fact]
@@ -104,9 +108,11 @@ public class MenuTests : GameTest
         podium.BuyTank();
         Assert.True(StatsManager.Instance.GetActive(2) && Wallet.Gold == 0);
         WaitForAds();
+        Assert.True(Find("AdUpgrade").activeInHierarchy);
         Get<AdButton>("AdUpgrade").ShowRewarded((int)AdvertiseService.RewardType.Upgrade);
         Frames(1);
         Assert.Equal(1, StatTypes.Sum(t => StatsManager.Instance.GetValueAdd(2, t)));
+        Assert.Equal(1, Cells("Podium", "Cell_Green"));
     }
 
     [Fact]

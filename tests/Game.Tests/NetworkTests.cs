@@ -148,6 +148,7 @@ public class NetworkTests : GameTest
         StartOnline(Multiplayer.Port);
         Assert.False(On("UpdateWindow") || On("NoInternetWindow"));
         Verify verify = Get<Verify>("Verify");
+        string url = Verify.ConfigsUrl;
         Host.Set(verify, "_version", "0.9");
         verify.StartVerify();
         Assert.True(Until(() => On("UpdateWindow")));
@@ -161,6 +162,17 @@ public class NetworkTests : GameTest
         Assert.True(Until(() => On("NoInternetWindow")));
         Assert.False(On("UpdateWindow") || PlayOnline());
         Assert.Equal("Retry", Text("NoInternetButtonText"));
+        // After a retry that succeeds, an online race is checked again 15 s on.
+        string lost = Verify.ConfigsUrl;
+        Verify.ConfigsUrl = url;
+        Host.Set(verify, "_version", "1.0");
+        verify.StartVerify();
+        Assert.True(Until(PlayOnline));
+        Get<TCPConnect>("TCPConnect").SetupServer();
+        Assert.True(Until(() => Tanks().Length == 1));
+        Verify.ConfigsUrl = lost;
+        Frames(750);
+        Assert.True(Until(() => On("NoInternetWindow")));
     }
 
     [Fact]
