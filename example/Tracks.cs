@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Core.PowerUps;
 using UnityEngine;
+using UnityEngine.AI;
 using static Host;
 
 public static class Tracks
@@ -80,6 +81,16 @@ public static class Tracks
             box.size = new Vector3(1f, 1.5f, 1f);
             Add<Core.RaceObjects.BaseObject>(barrel, "_destructionEffect", Prefabs.Explosion, "_health", 40f);
         }
+        // What a bake of the scene leaves: the loop's centre line from the start round to the
+        // finish, its band 12 m either side.
+        Vector3[] centre = new Vector3[CheckPoints + 1];
+        Quaternion way;
+        for (int i = 0; i < CheckPoints; i++)
+        {
+            centre[i] = Along(i * _length / CheckPoints, out way);
+        }
+        centre[CheckPoints] = Along(_length - 1f, out way);
+        NavMesh.RegisterTrack(centre, 12f);
         root.SetActive(true);
     }
 
@@ -94,6 +105,17 @@ public static class Tracks
 
     // An object at distance s along the loop, facing the way round, moved sideways into a lane.
     private static GameObject At(string name, Transform parent, float s, float lane, float back = 0f, float up = 0f)
+    {
+        Quaternion rotation;
+        Vector3 pos = Along(s, out rotation);
+        GameObject go = Go(name, parent);
+        go.transform.position = pos + rotation * new Vector3(lane, up, -back);
+        go.transform.rotation = rotation;
+        return go;
+    }
+
+    // The point at distance s along the loop's centre line, and the way round there.
+    private static Vector3 Along(float s, out Quaternion rotation)
     {
         float straight = _straight, r = _radius, half = Mathf.PI * r;
         Vector3 pos, dir;
@@ -119,10 +141,7 @@ public static class Tracks
             pos = new Vector3(r + r * Mathf.Cos(a), 0f, -r * Mathf.Sin(a));
             dir = new Vector3(-Mathf.Sin(a), 0f, -Mathf.Cos(a));
         }
-        Quaternion rotation = Quaternion.LookRotation(dir);
-        GameObject go = Go(name, parent);
-        go.transform.position = pos + rotation * new Vector3(lane, up, -back);
-        go.transform.rotation = rotation;
-        return go;
+        rotation = Quaternion.LookRotation(dir);
+        return pos;
     }
 }

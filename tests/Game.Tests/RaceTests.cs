@@ -267,9 +267,14 @@ public class RaceTests : GameTest
         Program.Click(track.gameObject, "CalculateTrack", null);
         Assert.Equal("TankPoints_0,TankPoints_1,TankPoints_2,TankPoints_3",
             string.Join(",", Enumerable.Range(0, parent.childCount).Select(i => parent.GetChild(i).name)));
-        // The straight path start-finish, with three checkpoints between: five per tank.
+        // The path round the loop from the start to the finish, each corner facing the next: its 17
+        // corners and three checkpoints between each two.
         Transform points = parent.GetChild(0);
-        Assert.Equal(5, points.childCount);
+        Assert.Equal(65, points.childCount);
+        Transform[] corners = Enumerable.Range(0, 17).Select(i => points.Find("CheckPoint_" + i)).ToArray();
+        Assert.True(corners.Max(c => (c.position - corners[0].position).magnitude) > 60f);
+        Assert.True(Near(GameObject.Find("FinishDot").transform.position, corners[16].position));
+        Assert.All(Enumerable.Range(0, 16), i => Assert.True(Vector3.Dot(corners[i].forward, corners[i + 1].position - corners[i].position) > 0f));
         Transform first = points.GetChild(0);
         Assert.True(first.CompareTag("CheckPoint") && first.GetComponent<BoxCollider>().isTrigger);
         Assert.Equal(new Vector3(15f, 5f, 0.1f), first.GetComponent<BoxCollider>().size);
@@ -277,6 +282,10 @@ public class RaceTests : GameTest
         Transform dot = first.GetChild(0);
         Assert.True(Near(first.position + first.up * 2f + first.right * 4f, dot.position));
         Assert.Same(dot, track.GetActualCheckPoint(1));
+        // The race is driven along them.
+        Transform target = track.GetActualCheckPoint(2);
+        Frames(600);
+        Assert.NotSame(target, track.GetActualCheckPoint(2));
     }
 
     [Fact]
