@@ -217,7 +217,7 @@ public class RaceTests : GameTest
         Assert.Equal(1, Fired());
         armor = bot.GetArmor();
         // It climbs, dives at the tank and hits it.
-        Assert.True(Enumerable.Range(0, 300).Any(i => { Frames(1); return bot.GetArmor() < armor; }));
+        Assert.Contains(Enumerable.Range(0, 300), i => { Frames(1); return bot.GetArmor() < armor; });
     }
 
     [Fact]
