@@ -57,7 +57,8 @@ public class EnergyManager : SingletonMonoBehaviour<EnergyManager>
 
     public void AddEnergy()
     {
-        _energy += _energyForAdd;
+        // Added to the stored energy, which the first refresh may not have read yet.
+        _energy = Settings.GetEnergy(_maxEnergy) + _energyForAdd;
         Settings.SetEnergy(_energy);
     }
 

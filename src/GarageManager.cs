@@ -92,10 +92,6 @@ public class GarageManager : MonoBehaviour
                 }
             }
         }
-		
-        // Coins are taken before the max check below, so buying an already full stat still charges
-        // the cost.
-        Wallet.Buy(cost);
 
         int tankType = _tankManager.GetPlayerTank();
         int statValue = _statsManager.GetValue(tankType, statType);
@@ -103,6 +99,7 @@ public class GarageManager : MonoBehaviour
 
         if (statValue < maxStatValue)
         {
+            Wallet.Buy(cost);
             _statsManager.SetValue(tankType, statType, statValue + 1);
             _statsManager.SaveStats();
             Refresh();

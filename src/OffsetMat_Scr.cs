@@ -13,7 +13,8 @@ public class OffsetMat_Scr : MonoBehaviour
     [SerializeField]
     float _offsetLength;
 
-    int incrementI;
+    // Counts from 1, so the first cycle has five shifts as every later one does.
+    int incrementI = 1;
     MeshRenderer _meshRenderer;
     WaitForSeconds _waitForSenonds;
 

@@ -252,7 +252,8 @@ public class PodiumManager : MonoBehaviour {
             _actualTank.ToString());
         _notFullStats[_actualAddState].GetStatForWatch(_actualTank);
         
-        var statSum = 0;
+        // The stat row is refreshed only by ChangeTank below, so the level just granted is added.
+        var statSum = _notFullStats[_actualAddState].GetValueSum() + 1;
         var statSumMax = _notFullStats[_actualAddState].GetMaxValue();
 
         if (statSum == statSumMax)

@@ -20,12 +20,11 @@ public class PowerUpGetter : BaseRaceBonus {
 		}
 
 		/// <summary>
-		/// Rolls 0..100 and walks the cumulative weights. For place 1 the weights total 100, so a
-		/// roll of 100 falls through and returns 0.
+		/// Rolls 0..99 and walks the cumulative weights, which total 100 for each place.
 		/// </summary>
 		private byte GetSomePU(int level){
 				float sum = 0f;
-				float roll = Random.Range (0, 101);
+				float roll = Random.Range (0, 100);
 				foreach (KeyValuePair<int, float> chance in SetVars (level)) {
 						sum += chance.Value;
 						if (roll < sum) {

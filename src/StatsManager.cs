@@ -207,10 +207,9 @@ public class StatsManager : SingletonMonoBehaviour<StatsManager>
                 {
                     if (Tanks[i].Stats[j].Type == statType)
                     {
-                        // ValueAdd is clamped to the same min/max as the base value, so the add
-                        // part alone never exceeds MaxValue.
-                        Tanks[i].Stats[j].ValueAdd = Mathf.Clamp(value, Tanks[i].Stats[j].MinValue,
-                            Tanks[i].Stats[j].MaxValue);
+                        // ValueAdd is clamped between zero and MaxValue, so the add part alone
+                        // never exceeds MaxValue.
+                        Tanks[i].Stats[j].ValueAdd = Mathf.Clamp(value, 0, Tanks[i].Stats[j].MaxValue);
                     }
                 }
             }

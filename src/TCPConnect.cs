@@ -81,6 +81,7 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 						_clientSocket.Connect (new IPEndPoint (IPAddress.Parse (server.IPAdress), server.Port));
 				} catch (SocketException e) {
 						Debug.Log (e.Message);
+						_clientSocket.Close ();
 						TryConnectToSecodaryServer ();
 						return;
 				}
@@ -94,6 +95,10 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 						_clientSocket.Connect (new IPEndPoint (IPAddress.Parse (server.IPAdress), server.Port));
 				} catch (SocketException e) {
 						Debug.Log (e.Message);
+						// Neither server answers: back to the main menu, as a failed verification
+						// does.
+						EndGame ();
+						SingletonMonoBehaviour<MenuManager>.Instance.ShowMenu (0);
 						return;
 				}
 				BeginRecieve ();
@@ -191,8 +196,11 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 						_concatBufferUsed = false;
 				}
 				// The next receive is queued only after parsing, so the shared receive buffer is
-				// not overwritten mid-parse.
-				_clientSocket.BeginReceive (_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, new AsyncCallback (ReceiveCallback), null);
+				// not overwritten mid-parse; EndGame may have closed the socket meanwhile.
+				try {
+						_clientSocket.BeginReceive (_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, new AsyncCallback (ReceiveCallback), null);
+				} catch (Exception) {
+				}
 		}
 
 		private void GetBytes(byte inputCommand, byte[] cmdData){
@@ -338,12 +346,14 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 
 		private void SendData(MemoryStream stream){
 				SocketAsyncEventArgs args = new SocketAsyncEventArgs ();
-				// GetBuffer returns the whole underlying array, which can be longer than the
-				// written bytes.
-				byte[] encrypted = Encrypt.EncryptCommand (stream.GetBuffer ());
+				// Only the written bytes are sent, not the stream's whole underlying array.
+				byte[] encrypted = Encrypt.EncryptCommand (stream.ToArray ());
 				args.SetBuffer (encrypted, 0, encrypted.Length);
-				if (_clientSocket != null) {
-						_clientSocket.SendAsync (args);
+				// The args are released when the send completes, or at once when it completed
+				// synchronously or never started.
+				args.Completed += (sender, completed) => completed.Dispose ();
+				if (_clientSocket == null || !_clientSocket.SendAsync (args)) {
+						args.Dispose ();
 				}
 		}
 

@@ -146,10 +146,10 @@ public class TankBot
 	{
 		// Reuses the ray origin set by the last GetNewMoving call, so that must run first.
 		_ray.direction = rayOrigin.forward;
-		// Only layer 9 is scanned, up to 15 units ahead.
+		// Only layer 9 is scanned, up to distance ahead.
 		int midLayer = 1 << 9;
 		
-		_hits = Physics.RaycastAll(_ray, 15, midLayer, QueryTriggerInteraction.Ignore);
+		_hits = Physics.RaycastAll(_ray, distance, midLayer, QueryTriggerInteraction.Ignore);
 		
 		_incrementI = 0;
         

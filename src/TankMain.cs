@@ -128,6 +128,11 @@ public class TankMain : MonoBehaviour, IDamageable
     private IEnumerator _immortal;
 
     private float _powerUpTimer;
+    // Button presses kept by Update for the next physics step, and the frame they were last read in.
+    private bool _fireDown;
+    private bool _powerUpDown;
+    private bool _jumpDown;
+    private int _inputFrame;
     private float _powerUpCoolDown = .2f;
     /// <summary>
     /// Starts true, so FixedUpdate does nothing until StartSettings clears it. A win sets it back
@@ -423,8 +428,9 @@ public class TankMain : MonoBehaviour, IDamageable
         _bufferVector /= ACCURACY_VALUE;
         _targetTrans.position = Vector3.Lerp(_targetTrans.position, _bufferVector, deltaTime);
 
-        _moveVector.x = tankMaster.MoveVector_X / ACCURACY_VALUE;
-        _moveVector.y = tankMaster.MoveVector_Y / ACCURACY_VALUE;
+        // The bytes are signed: steering left or reversing arrives negative.
+        _moveVector.x = (sbyte)tankMaster.MoveVector_X / ACCURACY_VALUE;
+        _moveVector.y = (sbyte)tankMaster.MoveVector_Y / ACCURACY_VALUE;
 
         _tankType = tankMaster.TankType;
         _speedLevel = tankMaster.SpeedLevel;
@@ -833,10 +839,10 @@ public class TankMain : MonoBehaviour, IDamageable
         _selfRB.position = _returnDot.position;
         _selfRB.rotation = _returnDot.rotation;
 
-        // Respawn immortality is granted only while armor is above 10% of the maximum, and
-        // opponents never start it locally.
+        // Respawn immortality is granted only while armor is above 10% of the maximum and the tank
+        // is not in stasis, and opponents never start it locally.
         if (_onlineType != OnlineType.Opponent)
-            if (_armor > _maxArmor / 10f)
+            if (_armor > _maxArmor / 10f && _stasis == null)
             {
                 if (_immortal != null)
                 {
@@ -1021,10 +1027,24 @@ public class TankMain : MonoBehaviour, IDamageable
     #region Buttons controller
 
     /// <summary>
+    /// A button press lasts one frame, which may hold no physics step: it is kept here for the
+    /// next InputButtons, unless InputButtons has already read it in this frame.
+    /// </summary>
+    void Update()
+    {
+        if (!_startTimerDone || _inputFrame == Time.frameCount) return;
+        _fireDown |= Input.GetButtonDown("Fire") || CrossPlatformInputManager.GetButtonDown("Fire");
+        _powerUpDown |= Input.GetButtonDown("PowerUp") || CrossPlatformInputManager.GetButtonDown("PowerUp");
+        _jumpDown |= Input.GetButtonDown("Jump") || CrossPlatformInputManager.GetButtonDown("Jump");
+    }
+
+    /// <summary>
     /// Опрос кнопок
     /// </summary>
     private void InputButtons()
     {
+        _inputFrame = Time.frameCount;
+
         if ((InputType)_HUDDecorator.GetInputType() == InputType.Buttons)
         {
             // Keyboard and on-screen axes are added together. Forward input is always full, at 1.
@@ -1035,23 +1055,26 @@ public class TankMain : MonoBehaviour, IDamageable
             SetMoveVector(new Vector2(Mathf.Clamp(Input.acceleration.x, -1f, 1f), 1f));
         }
 
-        if ((Input.GetButtonDown("Fire") || CrossPlatformInputManager.GetButtonDown("Fire")))
+        if ((_fireDown || Input.GetButtonDown("Fire") || CrossPlatformInputManager.GetButtonDown("Fire")))
         {
             Shoot();
         }
 
         // A 0.2 s cooldown stops one press from consuming several charges of a multi-rocket.
-        if ((Input.GetButtonDown("PowerUp") || CrossPlatformInputManager.GetButtonDown("PowerUp")) && Time.time - _powerUpTimer > _powerUpCoolDown)
+        if ((_powerUpDown || Input.GetButtonDown("PowerUp") || CrossPlatformInputManager.GetButtonDown("PowerUp")) && Time.time - _powerUpTimer > _powerUpCoolDown)
         {
             _powerUpTimer = Time.time;
             ActivatePowerUp(_powerUpType);
         }
 
         // The Jump button respawns at the checkpoint and costs 10% armor.
-        if (Input.GetButtonDown("Jump") || CrossPlatformInputManager.GetButtonDown("Jump"))
+        if (_jumpDown || Input.GetButtonDown("Jump") || CrossPlatformInputManager.GetButtonDown("Jump"))
         {
             ReturnToCheckPoint(true);
         }
+        _fireDown = false;
+        _powerUpDown = false;
+        _jumpDown = false;
     }
 
     #endregion

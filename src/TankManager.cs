@@ -60,7 +60,9 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
     public void CreateTank(byte tankID, byte tankType, OnlineType onlineType, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForce)
     {
         // Removing first lets a repeated ID be recreated instead of making Add throw on a
-        // duplicate key.
+        // duplicate key; its old tank goes unless another ID still shares it.
+        GameObject oldTank;
+        _tanksDict.TryGetValue(tankID, out oldTank);
         _tanksDict.Remove(tankID);
         _scriptsDict.Remove(tankID);
         _tankMastersDict.Remove(tankID);
@@ -80,6 +82,7 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
         }
         if (!need)
         {
+            if (oldTank != null) Destroy(oldTank);
             _tanksDict.Add(tankID, Instantiate(_tankPrefs[tankType]));
             _scriptsDict.Add(tankID, _tanksDict[tankID].GetComponent<TankMain>());
             _tankMastersDict.Add(tankID, new TankMaster());

@@ -170,7 +170,7 @@ public class TankMover
         // Comparing squares checks the absolute speed in both directions. When the limit is
         // exceeded, no force is added at all, including braking.
         if (_bufferFloat * _bufferFloat < _speedMoveMaxAct * _speedMoveMaxAct)//Можем ускоряться
-            _selfRB.AddForce(_selfTrans.forward * (moveVector.y - Mathf.Abs(moveVector.x * _rotStopForce)) * _speedMoveAct * deltaTime);
+            _selfRB.AddForce(_selfTrans.forward * moveVector.y * (1f - Mathf.Abs(moveVector.x * _rotStopForce)) * _speedMoveAct * deltaTime);
 
 
         _speedRotMaxAct = _speedRotMax + (tankVars.AddSpeedRotMax < 0 ? 0 : tankVars.AddSpeedRotMax);

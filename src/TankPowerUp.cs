@@ -74,10 +74,17 @@ public class TankPowerUp
         [SerializeField]
         private float _length = 5f;
 
+        private IEnumerator _shieldOff;
+
+        /// <summary>
+        /// A new shield restarts the time, so an earlier one's end cannot cut it short.
+        /// </summary>
         public void ShieldOn(TankVisual visual)
         {
             visual.Bubble.SetActive(true);
-            visual.StartCoroutine(ShieldOff(visual));
+            if (_shieldOff != null) visual.StopCoroutine(_shieldOff);
+            _shieldOff = ShieldOff(visual);
+            visual.StartCoroutine(_shieldOff);
         }
 
         private IEnumerator ShieldOff(TankVisual visual)

@@ -109,21 +109,22 @@ public class TrackLoader : SingletonMonoBehaviour<TrackLoader>
 
     public IEnumerator ChangeTrackEnum()
     {
-        for (_incrementNum = 1; _incrementNum < 4; _incrementNum++)
+        // The loops count in locals: Update reuses _incrementNum while this waits.
+        for (int i = 1; i < 4; i++)
         {
-            if (SceneManager.GetSceneByBuildIndex(_incrementNum).isLoaded)
+            if (SceneManager.GetSceneByBuildIndex(i).isLoaded)
             {
-                yield return SceneManager.UnloadSceneAsync(_incrementNum);
+                yield return SceneManager.UnloadSceneAsync(i);
             }
         }
 
-        for (_incrementNum = 1; _incrementNum < 4; _incrementNum++)
+        for (int i = 1; i < 4; i++)
         {
-            if (_trackNum == _incrementNum)
+            if (_trackNum == i)
             {
-                if (!SceneManager.GetSceneByBuildIndex(_incrementNum).isLoaded)
+                if (!SceneManager.GetSceneByBuildIndex(i).isLoaded)
                 {
-                    yield return SceneManager.LoadSceneAsync(_incrementNum, LoadSceneMode.Additive);
+                    yield return SceneManager.LoadSceneAsync(i, LoadSceneMode.Additive);
                 }
             }
         }

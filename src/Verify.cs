@@ -120,6 +120,7 @@ public class Verify : SingletonMonoBehaviour<Verify> {
                 TCPConnect.Instance.SetVerify(true);
             }
         }
+        www.Dispose();
     }
 
     public void SetActiveNoInternetWindow(bool state)

@@ -82,7 +82,6 @@ namespace Advertise
         void Start()
         {
             StartCoroutine(Initialize());
-            if (_showOnStart) ShowSkipableAds();
         }
 
         void OnEnable()
@@ -106,7 +105,8 @@ namespace Advertise
                          .Start();
 
             // The requesters are created only after this 11 s real-time wait. Anything that needs
-            // them, including the auto-load loop, starts after it.
+            // them, including the show-on-start interstitial and the auto-load loop, starts after
+            // it.
             yield return new WaitForSecondsRealtime(11);
 
             _interstitialRequester = InterstitialRequester.Create().WithCallback(_interstitialCallback);
@@ -114,6 +114,7 @@ namespace Advertise
 
             _interstitialRequester.Request();
             _rewardVideoRequester.Request();
+            if (_showOnStart) ShowSkipableAds();
 
             _autoLoadingIE = AutoLoadAdCoroutine();
             StartCoroutine(_autoLoadingIE);

@@ -37,9 +37,10 @@ namespace UnityEngine
             }
         }
 
-        public static void RunFrame()
+        // A shorter step is a faster device: some of its frames hold no physics step.
+        public static void RunFrame(float step = FrameStep)
         {
-            Time.BeginFrame(FrameStep);
+            Time.BeginFrame(step);
             Input.BeginFrame();
             SceneManager.RunPending();
 

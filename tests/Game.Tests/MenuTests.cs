@@ -216,24 +216,33 @@ public class MenuTests : GameTest
         stats.ResetStats();
         stats.LoadStats();
         Assert.False(stats.GetActive(2) || stats.GetValue(2, StatType.Speed) != 0);
+        // An ad bonus set back to zero stays zero where the stat's minimum is above zero.
+        stats.Tanks[2].Stats.Single(s => s.Type == StatType.Speed).MinValue = 1;
+        stats.SetValueAdd(2, StatType.Speed, 2);
+        stats.SetValueAdd(2, StatType.Speed, 0);
+        Assert.Equal(0, stats.GetValueAdd(2, StatType.Speed));
     }
 
     [Fact]
     public void RewardedVideosPayAndAnInterstitialFollowsALongPause()
     {
-        Start();
+        List<AdFormat> shown = new List<AdFormat>();
+        Action<AdResult> seen = r => shown.Add(r.AdFormat);
+        FyberCallback.AdFinished += seen;
+        // Set to show an interstitial on start: it shows once the ads are in.
+        Start(() => Host.Set(AdvertiseService.Instance, "_showOnStart", true));
         MenuManager.Instance.ShowMenu(3);
         Frames(1);
         Assert.False(Get<Button>("AdCoins").interactable);
         WaitForAds();
-        Frames(100);
+        Assert.Equal(new[] { AdFormat.INTERSTITIAL }, shown);
+        // Another interstitial is loaded within 7 s.
+        Frames(350);
         Assert.True(Get<Button>("AdCoins").interactable);
         Get<AdButton>("AdCoins").ShowRewarded((int)AdvertiseService.RewardType.CoinsByAD);
         Frames(1);
         Assert.Equal(100, Wallet.Gold);
-        List<AdFormat> shown = new List<AdFormat>();
-        Action<AdResult> seen = r => shown.Add(r.AdFormat);
-        FyberCallback.AdFinished += seen;
+        shown.Clear();
         EngineHost.SetApplicationPause(true);
         EngineHost.SetApplicationPause(false);
         Assert.Empty(shown);

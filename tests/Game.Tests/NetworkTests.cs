@@ -114,7 +114,7 @@ public class NetworkTests : GameTest
         byte id = ConversionRules.GetPlayerID(start);
         Assert.Equal(new byte[] { 1, own.GetServerID(), 0, 84 }, peer.Read().Take(4));
         // Its datagrams create a tank of its type and drive it.
-        TankMaster record = new TankMaster { Position_X = 1000, Position_Z = 2000, TankType = 2 };
+        TankMaster record = new TankMaster { Position_X = 1000, Position_Z = 2000, TankType = 2, MoveVector_X = unchecked((byte)-50), MoveVector_Y = 100 };
         TankMain opponent = null;
         Assert.True(Until(() =>
         {
@@ -124,6 +124,9 @@ public class NetworkTests : GameTest
         }));
         Assert.Equal(OnlineType.Opponent, opponent.GetOnlineType());
         Assert.Equal("Tank2(Clone)", opponent.name);
+        // It steers left as its player does.
+        Vector2 move = (Vector2)typeof(TankMain).GetField("_moveVector", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(opponent);
+        Assert.Equal(-0.5f, move.x);
         // The datagrams still on their way land in this test's world, not the next one's.
         Until(() => false, 0.3);
     }
@@ -139,6 +142,18 @@ public class NetworkTests : GameTest
         Assert.True(Until(() => Tanks().Length == 0));
         connect.SetupServer();
         Assert.True(Until(() => Tanks().Length == 1));
+    }
+
+    [Fact]
+    public void AnOnlineRaceThatNoServerTakesGoesBackToTheMainMenu()
+    {
+        TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+        StartOnline(port);
+        Get<TCPConnect>("TCPConnect").SetupServer();
+        Assert.True(On("MainMenu") && !On("HUDCanvas"));
     }
 
     [Fact]
@@ -192,6 +207,10 @@ public class NetworkTests : GameTest
         Assert.Equal(77L, ConversionRules.GetLongFromBytes(startGame, 1));
         server.Send(3, ConversionRules.LongToBytes(5), 11, ConversionRules.IntToBytes(1));
         Assert.True(Until(() => Tanks().Length == 1));
+        // Its tank's datagram holds its fields and no more: [1][room 8][id][device][length 2][record].
+        byte[] datagram = server.Read();
+        Assert.Equal(1, datagram[0]);
+        Assert.Equal(1 + 8 + 1 + 1 + datagram[10] + 2 + 84, datagram.Length);
         // Two datagrams, a frame that does not decode and the start of a datagram in one read, the
         // rest of it in the next: three opponents.
         TankMaster record = new TankMaster { TankType = 1 };

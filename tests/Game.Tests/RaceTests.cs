@@ -1,6 +1,7 @@
 // Jobs 1, 8, 9, 10 and 18, and the race rules they rest on.
 using System;
 using System.Linq;
+using System.Reflection;
 using Core.Configurations;
 using Core.ContinuousEffects;
 using UnityEngine;
@@ -72,6 +73,24 @@ public class RaceTests : GameTest
         Get<HUDDecorator>("HUD").GetGold();
         Assert.Equal(prize, Wallet.Gold);
         Assert.Equal(prize.ToString(), Text("GoldText"));
+        // A tank made again under its id takes the old one's place.
+        TankManager.Instance.CreateTank(12, 0, OnlineType.Bot, 0, 0, 0, 0, 0);
+        Frames(1);
+        Assert.Equal(4, Tanks().Length);
+        // A bot that backs away while turning backs slower than straight, as it drives forwards.
+        TankMain bot = Tanks()[1];
+        Host.Set(bot, "_isWin", true);
+        Carry(bot, Away, 30);
+        TankMover mover = (TankMover)typeof(TankMain).GetField("_mover", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bot);
+        Func<float, float> back = turn =>
+        {
+            bot.GetRigidBody().velocity = Vector3.zero;
+            mover.Move(new Vector2(turn, -1f), true, 0.02f, bot.GameModel.Variables, bot.GameModel.Config.tankData);
+            Frames(1);
+            return -bot.transform.InverseTransformDirection(bot.GetRigidBody().velocity).z;
+        };
+        float straight = back(0f);
+        Assert.InRange(back(1f), 0.1f * straight, 0.9f * straight);
     }
 
     [Fact]
@@ -146,12 +165,6 @@ public class RaceTests : GameTest
         // Pickups: a power-up by place, a healer, a puddle that slows for a second, a speed line
         // that boosts a tank coming from in front of it.
         Carry(player, Find("PowerUp_0").transform.position);
-        if (Shown(PUType.Null))
-        {
-            // A roll of 100 in 0..100 falls through the table: the next pickup, 5 s later.
-            Frames(251);
-            Carry(player, Find("PowerUp_0").transform.position);
-        }
         Assert.False(Shown(PUType.Null));
         player.Damage(50f);
         Carry(player, Find("Healer_0").transform.position);
@@ -254,6 +267,14 @@ public class RaceTests : GameTest
         Assert.Contains(false, blink);
         Frames(150);
         Assert.Null(GameObject.Find("TankWreck(Clone)"));
+        // On a faster device, a press in a frame with no physics step counts too; each press once.
+        float armor = player.GetArmor();
+        Input.PressButton("Jump");
+        EngineHost.RunFrame(0.01f);
+        EngineHost.RunFrame(0.01f);
+        Input.PressButton("Jump");
+        Frames(3);
+        Assert.Equal(armor - player.GetMaxArmor() / 5f, player.GetArmor());
     }
 
     [Fact]
