@@ -344,7 +344,7 @@ public class PodiumManager : MonoBehaviour {
         _actualTank = num;
 
         for (int i = 0; i < _tanks.Length; i++)
-            _tanks[i].SetActive((i == num) ? true : false);
+            _tanks[i].SetActive(i == num);
         
         _targetAngle = 125;
 

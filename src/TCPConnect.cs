@@ -239,7 +239,7 @@ public class TCPConnect : SingletonMonoBehaviour<TCPConnect> {
 				_playerID = ConversionRules.GetPlayerID (cmdData);
 				// The track number is seeded from the server value, so every client in a room
 				// derives the same track in 1..3.
-				System.Random trackRandom = new System.Random ((int)ConversionRules.GetTrassaNum (cmdData));
+				System.Random trackRandom = new System.Random (ConversionRules.GetTrassaNum (cmdData));
 				_trassaNum = trackRandom.Next (1, 4);
 				// A zero room or player ID means no room yet; the start-game request is resent
 				// after 0.1 s until one is assigned.

@@ -259,7 +259,7 @@ public class TankMain : MonoBehaviour, IDamageable
 
         _selfAimLookAt = _selfTrans.GetComponentInChildren<AimLookAt>();
 
-        _tankType = (byte)tankType;
+        _tankType = tankType;
         _speedLevel = (byte)speedLevel;
         _handlingLevel = (byte)handlingLevel;
         _armorLevel = (byte)armorLevel;
@@ -869,7 +869,7 @@ public class TankMain : MonoBehaviour, IDamageable
             case PUType.Null:
                 break;
             case PUType.Speed:
-                SingletonMonoBehaviour<ContinuousEffectsController>.Instance.AddEffect(ContinuousEffectsFactory.GetEffect(Core.ContinuousEffects.ContinuousEffectType.Speed, _selfTrans, 2f));
+                SingletonMonoBehaviour<ContinuousEffectsController>.Instance.AddEffect(ContinuousEffectsFactory.GetEffect(ContinuousEffectType.Speed, _selfTrans, 2f));
                 _powerUpType = PUType.Null;
                 _powerUpNum[0]++;
                 break;
@@ -884,7 +884,7 @@ public class TankMain : MonoBehaviour, IDamageable
                 _powerUpNum[2]++;
                 break;
             case PUType.Shield:
-                SingletonMonoBehaviour<ContinuousEffectsController>.Instance.AddEffect(ContinuousEffectsFactory.GetEffect(Core.ContinuousEffects.ContinuousEffectType.Shield, _selfTrans, 5f));
+                SingletonMonoBehaviour<ContinuousEffectsController>.Instance.AddEffect(ContinuousEffectsFactory.GetEffect(ContinuousEffectType.Shield, _selfTrans, 5f));
                 _powerUpType = PUType.Null;
                 _powerUpNum[3]++;
                 break;

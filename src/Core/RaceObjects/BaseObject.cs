@@ -33,7 +33,7 @@ namespace Core.RaceObjects
         {
             if(_destructionEffect == null) return;
             
-            GameObject effect = Instantiate(_destructionEffect, transform.position, transform.rotation);
+            Instantiate(_destructionEffect, transform.position, transform.rotation);
         }
     }
 }

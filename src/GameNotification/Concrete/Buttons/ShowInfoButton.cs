@@ -39,8 +39,7 @@ namespace GameNotification.Concrete.Buttons
 
         public virtual void BtnShowInfo()
         {
-            INotificationView v = _factory.GetView(ViewFactory.ViewType.Info);
-            var infoView = v as InfoNotificationView;
+            var infoView = _factory.GetView(ViewFactory.ViewType.Info) as InfoNotificationView;
             infoView.SetAnchoredPosition(_target.position).SetText(_bodyKey).SetTime(SHOW_TIME).Show();
         }
     }
