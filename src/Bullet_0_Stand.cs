@@ -79,11 +79,11 @@ public class Bullet_0_Stand : Bullet
                     if (_shooter.GetOnlineType() == OnlineType.Player)
                     {
                         HUDDecorator.Instance.AddHits();
-                        TankMain target2 = _hit.transform.GetComponentInParent<TankMain>();
-                        TankVisual bubble = _hit.transform.GetComponentInParent<TankVisual>();
+                        TankMain targetTank = _hit.transform.GetComponentInParent<TankMain>();
+                        TankVisual targetVisual = _hit.transform.GetComponentInParent<TankVisual>();
                         // A frag is counted when this hit's damage is at least the target's armor
                         // and its bubble is not active.
-                        if (target2 != null && target2.GetArmor() <= _damage && !bubble.Bubble.activeSelf)
+                        if (targetTank != null && targetTank.GetArmor() <= _damage && !targetVisual.Bubble.activeSelf)
                         {
                             HUDDecorator.Instance.AddFrags();
                         }

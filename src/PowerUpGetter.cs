@@ -22,10 +22,10 @@ public class PowerUpGetter : BaseRaceBonus {
 		/// <summary>
 		/// Rolls 0..99 and walks the cumulative weights, which total 100 for each place.
 		/// </summary>
-		private byte GetSomePU(int level){
+		private byte GetSomePU(int place){
 				float sum = 0f;
 				float roll = Random.Range (0, 100);
-				foreach (KeyValuePair<int, float> chance in SetVars (level)) {
+				foreach (KeyValuePair<int, float> chance in GetChances (place)) {
 						sum += chance.Value;
 						if (roll < sum) {
 								return (byte)chance.Key;
@@ -38,9 +38,9 @@ public class PowerUpGetter : BaseRaceBonus {
 		/// Weights per race place: leaders mostly get types 2 to 4, trailing places get more of
 		/// types 1, 6 and 7. Unknown places get an empty table, so the result is 0.
 		/// </summary>
-		private Dictionary<int, float> SetVars(int level){
+		private Dictionary<int, float> GetChances(int place){
 				Dictionary<int, float> chances = new Dictionary<int, float> ();
-				switch (level) {
+				switch (place) {
 				case 1:
 						chances.Add (1, 0f);
 						chances.Add (5, 0f);

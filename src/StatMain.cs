@@ -134,26 +134,26 @@ public class StatMain
 
     public int GetFullCells()
     {
-        int temp = 0;
+        int count = 0;
         for (int i = 0; i < _statCells.Count; i++)
         {
             // Counts full and ad cells together, so ad cells are included in this total.
             if (_statCells[i].GetCellState() != CellState.empty && _statCells[i].GetCellState() != CellState.noActive)
-                temp++;
+                count++;
         }
-        return temp;
+        return count;
 
     }
 
     public int GetAdCells()
     {
-        int temp = 0;
+        int count = 0;
         for (int i = 0; i < _statCells.Count; i++)
         {
             if (_statCells[i].GetCellState() == CellState.ad)
-                temp++;
+                count++;
         }
-        return temp;
+        return count;
 
     }
 

@@ -29,11 +29,11 @@ public class TankCell
         return _tankType;
     }
 
-    public void Refresh(int actualTankType, bool isLocked)
+    public void Refresh(int actualTankType, bool isOwned)
     {
         _podium.SetActive(_tankType == actualTankType);
-        // The lock image is shown when isLocked is false, the reverse of the flag's name.
-        _lockImage.SetActive(!isLocked);
+        // The lock image is shown while the tank is not owned.
+        _lockImage.SetActive(!isOwned);
         _targetImage.sprite = _tankType == actualTankType ? _onSprite : _offSprite;
     }
 }

@@ -57,7 +57,7 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
     /// <param name="onlineType">Тип танка в мультиплеере</param>
     /// <param name="handlingLevel">Уровень управляемости</param>
     /// <param name="armorLevel">Уровень брони</param>
-    public void CreateTank(byte tankID, byte tankType, OnlineType onlineType, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForce)
+    public void CreateTank(byte tankID, byte tankType, OnlineType onlineType, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForceLevel)
     {
         // Removing first lets a repeated ID be recreated instead of making Add throw on a
         // duplicate key; its old tank goes unless another ID still shares it.
@@ -67,7 +67,7 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
         _scriptsDict.Remove(tankID);
         _tankMastersDict.Remove(tankID);
 
-        bool need = false;
+        bool hasSharedTank = false;
         byte key = 0;
         // IDs with the same last digit share one tank object; a newcomer takes over the existing
         // tank, which keeps both IDs as keys.
@@ -75,18 +75,18 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
         {
             if (tankID % 10 == tank.Key % 10)
             {
-                need = true;
+                hasSharedTank = true;
                 key = tank.Key;
                 break;
             }
         }
-        if (!need)
+        if (!hasSharedTank)
         {
             if (oldTank != null) Destroy(oldTank);
             _tanksDict.Add(tankID, Instantiate(_tankPrefs[tankType]));
             _scriptsDict.Add(tankID, _tanksDict[tankID].GetComponent<TankMain>());
             _tankMastersDict.Add(tankID, new TankMaster());
-            _scriptsDict[tankID].StartSettings(tankID, tankType, onlineType, speedLevel, handlingLevel, armorLevel, accelerationLevel, rotStopForce,
+            _scriptsDict[tankID].StartSettings(tankID, tankType, onlineType, speedLevel, handlingLevel, armorLevel, accelerationLevel, rotStopForceLevel,
                 StatsManager.Instance.GetValueSum(tankType, StatType.Damage));
             _scriptsDict[tankID].ReturnToCheckPoint(false);
             Debug.Log("Tank with id = " + tankID + " was created");
@@ -106,46 +106,46 @@ public class TankManager : SingletonMonoBehaviour<TankManager>
     {
         // Byte 1 holds the tank ID; 0 means no tank and is ignored, as is every datagram that
         // comes before the track has loaded.
-        byte num = cmdData[1];
-        if (num == 0 || FindObjectOfType<TrackManager>() == null)
+        byte tankID = cmdData[1];
+        if (tankID == 0 || FindObjectOfType<TrackManager>() == null)
         {
             return;
         }
 
-        if (!_tanksDict.TryGetValue(num, out _gettedGO))
+        if (!_tanksDict.TryGetValue(tankID, out _gettedGO))
         {
             // An unknown ID in the same tens group as the player becomes a bot with a random type
             // 0-2 and random stats between each type's min and max. Range excludes the max for
             // ints, and the fifth argument reuses the Control range.
-            if (num / 10 == _playerID / 10)
+            if (tankID / 10 == _playerID / 10)
             {
-                byte randI = (byte)Random.Range(0, 3);
+                byte randomTankType = (byte)Random.Range(0, 3);
 
                 StatsManager statsManager = StatsManager.Instance;
-                CreateTank(num, 
-                    randI, 
+                CreateTank(tankID, 
+                    randomTankType, 
                     OnlineType.Bot, 
-                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Speed), statsManager.GetMaxValue(randI, StatType.Speed)), 
-                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Control), statsManager.GetMaxValue(randI, StatType.Control)),
-                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Health), statsManager.GetMaxValue(randI, StatType.Health)),
-                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Axeleration), statsManager.GetMaxValue(randI, StatType.Axeleration)),
-                    (byte)Random.Range(statsManager.GetMinValue(randI, StatType.Control), statsManager.GetMaxValue(randI, StatType.Control)));
+                    (byte)Random.Range(statsManager.GetMinValue(randomTankType, StatType.Speed), statsManager.GetMaxValue(randomTankType, StatType.Speed)), 
+                    (byte)Random.Range(statsManager.GetMinValue(randomTankType, StatType.Control), statsManager.GetMaxValue(randomTankType, StatType.Control)),
+                    (byte)Random.Range(statsManager.GetMinValue(randomTankType, StatType.Health), statsManager.GetMaxValue(randomTankType, StatType.Health)),
+                    (byte)Random.Range(statsManager.GetMinValue(randomTankType, StatType.Axeleration), statsManager.GetMaxValue(randomTankType, StatType.Axeleration)),
+                    (byte)Random.Range(statsManager.GetMinValue(randomTankType, StatType.Control), statsManager.GetMaxValue(randomTankType, StatType.Control)));
             }
             else if (cmdData.Length > 85 && cmdData[80] < _tankPrefs.Length)
             {
-                CreateTank(num, cmdData[80], OnlineType.Opponent, cmdData[81], cmdData[82], cmdData[83], cmdData[84], cmdData[85]);
+                CreateTank(tankID, cmdData[80], OnlineType.Opponent, cmdData[81], cmdData[82], cmdData[83], cmdData[84], cmdData[85]);
             }
         }
         else
         {
             // For a known tank, the packet is decoded from offset 4.
-            _tankMastersDict[num].ConvertToTankMaster(cmdData, 4);
+            _tankMastersDict[tankID].ConvertToTankMaster(cmdData, 4);
         }
     }
 
-    public TankMaster Receiving(byte num)
+    public TankMaster Receiving(byte tankID)
     {
         // Throws KeyNotFoundException for an ID that has not been created.
-        return _tankMastersDict[num];
+        return _tankMastersDict[tankID];
     }
 }

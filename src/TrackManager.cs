@@ -129,7 +129,7 @@ public class TrackManager : MonoBehaviour
         tankNum--;
         // Starts from last place for four tanks and moves up one for each rival with fewer
         // checkpoints; ties do not move it, so tied tanks share the same place.
-        int i = 4;
+        int place = 4;
         
         for (int j = 0; j < _tankNums; j++)
         {
@@ -137,11 +137,11 @@ public class TrackManager : MonoBehaviour
                 continue;
             if (allStructs[tankNum].CheckPointsDone > allStructs[j].CheckPointsDone)
             {
-                i--;
+                place--;
             }
         }
 
-        return i;
+        return place;
     }
     
     /// <summary>

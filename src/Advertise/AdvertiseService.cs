@@ -143,8 +143,7 @@ namespace Advertise
 
         public bool ShowSkipableAds()
         {
-            bool isLaunched = _interstitialCallback.Run();
-            return isLaunched;
+            return _interstitialCallback.Run();
         }
 
         public void ShowRewardedVideo(RewardType id)
@@ -209,10 +208,10 @@ namespace Advertise
                     return;
                 }
 
-                TimeSpan _checkTime = DateTime.Now - _pauseTime;
-                Debug.Log("!!!CheckTime:" + _checkTime.TotalSeconds);
+                TimeSpan pauseDuration = DateTime.Now - _pauseTime;
+                Debug.Log("!!!CheckTime:" + pauseDuration.TotalSeconds);
 
-                if (_checkTime.TotalSeconds >= GetRandomPauseTime())
+                if (pauseDuration.TotalSeconds >= GetRandomPauseTime())
                 {
                     Debug.Log("!!!try call skipable ads");
                     ShowSkipableAds();
@@ -258,7 +257,7 @@ namespace Advertise
 
         public void BtnShowTestSuite()
         {
-            FyberPlugin.IntegrationAnalyzer.ShowTestSuite();
+            IntegrationAnalyzer.ShowTestSuite();
         }
     }
 }

@@ -200,9 +200,9 @@ namespace Core.Configurations
         /// </summary>
         float GetValue(int key, Dictionary<int, float> dic)
         {
-            float speed = 0f;
-            dic.TryGetValue(key, out speed);
-            return speed;
+            float value = 0f;
+            dic.TryGetValue(key, out value);
+            return value;
         }
     }
 

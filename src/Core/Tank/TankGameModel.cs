@@ -14,16 +14,13 @@ namespace Core.Tank
 		private TankDataStorage _config;
 		public TankDataStorage Config => _config;
 		
-		/// <summary>
-		/// The last value is a rotation-stop level passed to GetRotStopForce, not a force.
-		/// </summary>
-		public void Setup(int tankID, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel,int rotStopForce)
+		public void Setup(int tankID, int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel,int rotStopForceLevel)
 		{
 			_config = ConfigController.Instance.GetConfig(tankID);
-			CreateModel(speedLevel, handlingLevel, armorLevel, accelerationLevel, rotStopForce);
+			CreateModel(speedLevel, handlingLevel, armorLevel, accelerationLevel, rotStopForceLevel);
 		}
 
-		private void CreateModel(int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForce)
+		private void CreateModel(int speedLevel, int handlingLevel, int armorLevel, int accelerationLevel, int rotStopForceLevel)
 		{
 			// Each stat is its level value with its configured maximum and minimum.
 			_model = new TankModel(
@@ -31,7 +28,7 @@ namespace Core.Tank
 				Config.tankData.GetSpeedRotation(handlingLevel), Config.tankData.MaxRotation, Config.tankData.MinRotation,
 				Config.tankData.GetArmor(armorLevel), Config.tankData.MaxArmor, Config.tankData.MinArmor,
 				Config.tankData.GetAcceleration(accelerationLevel), Config.tankData.MaxAcceleration, Config.tankData.MinAcceleration,
-				Config.tankData.GetRotStopForce(rotStopForce), Config.tankData.MaxRotStopForce, Config.tankData.MinRotStopForce,
+				Config.tankData.GetRotStopForce(rotStopForceLevel), Config.tankData.MaxRotStopForce, Config.tankData.MinRotStopForce,
 				Config.tankData.GetAccelerationRotation(accelerationLevel), Config.tankData.MaxAccelerationRotation, Config.tankData.MinAccelerationRotation);
 		}
 
